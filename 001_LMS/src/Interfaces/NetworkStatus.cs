@@ -1,0 +1,10 @@
+namespace LMS.Interfaces
+{
+    public enum NetworkStatus
+    {
+        NotReachable, 
+        ReachableViaCarrierDataNetwork,
+        ReachableViaWiFiNetwork,
+        ReachableViaUnknownNetwork
+    }
+}

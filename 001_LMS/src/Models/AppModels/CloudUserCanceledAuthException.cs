@@ -1,0 +1,8 @@
+using System;
+
+namespace LMS.Models.AppModels
+{
+    public class CloudUserCanceledAuthException : Exception
+    {
+    }
+}

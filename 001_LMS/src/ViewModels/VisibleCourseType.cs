@@ -1,0 +1,13 @@
+namespace LMS.ViewModels
+{
+    public enum VisibleCourseType
+    {
+        CurrentTraining,
+        All,
+        Completed,
+        InProgress,
+        Downloaded,
+        Pending,
+        Ended
+    }
+}
