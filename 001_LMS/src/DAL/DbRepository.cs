@@ -1,7 +1,6 @@
-using Elearningforce.SCORM.Engine;
+using Garbetro.SCORM.Engine;
 using LMS.DAL.Entities;
 using LMS.Models.AppModels;
-using LMS.Models.Entities;
 using LMS.Models.Enums;
 using System;
 using System.Collections.Generic;
@@ -215,7 +214,7 @@ namespace LMS.DAL
             lock (LockObject)
             {
                 Logout();
-                if (account.WebServiceType == WebServiceTypeEnum.ElMS)
+                if (account.WebServiceType == WebServiceTypeEnum.OnPremService)
                 {
                     _secureStorage.Store(PasswordStorageConst, account.Password.GetBytes());
                     account.Password = null;

@@ -12,7 +12,7 @@ namespace LMS.Helpers
         /// </summary>
         /// <param name="str">The string that will be converted to byte[]</param>
         /// <returns>byte[]</returns>
-        public static byte[] GetBytes(string str)
+        public static byte[] GetBytes(this string str)
         {
             var bytes = new byte[str.Length*2];
             Buffer.BlockCopy(str.ToCharArray(), 0, bytes, 0, bytes.Length);
@@ -25,7 +25,7 @@ namespace LMS.Helpers
         /// </summary>
         /// <param name="bytes">The byte[] that will be converted to string</param>
         /// <returns>string</returns>
-        public static string GetString(byte[] bytes)
+        public static string GetString(this byte[] bytes)
         {
             var chars = new char[bytes.Length/2];
             Buffer.BlockCopy(bytes, 0, chars, 0, bytes.Length);

@@ -460,7 +460,7 @@ namespace LMS.Models
 
         public List<Scorm> MapToScorms(List<OnPremScorm> scorms)
         {
-            if (scorms == null || scorms.Any(s => s.Type != ContentTypeOnp.Scorm))
+            if (scorms == null || scorms.Any(s => s.Type != (int)OnPremScormType.SCORM))
             {
                 return new List<Scorm>();
             }

@@ -101,7 +101,7 @@ namespace LMS.ViewModels
         private string GetServiceUrl(string handlerUrl)
         {
             var account = _accountService.GetCurrentUser();
-            if (account.WebServiceType == WebService.RealScorm)
+            if (account.WebServiceType == LMS.Models.Enums.WebServiceTypeEnum.OnPremService)
             {
                 var uri = new Uri(account.BaseUrl);
 

@@ -1,4 +1,4 @@
-using Elearningforce.SCORM.Entities;
+using Garbetro.SCORM.Entities;
 using System;
 using SQLite;
 

@@ -1,5 +1,4 @@
 using LMS.Models.AppModels;
-using LMS.Models.Entities;
 using SQLite;
 
 namespace LMS.DAL.Entities
