@@ -98,7 +98,7 @@ namespace LMS.Models
             Func<CloudEnrollment, bool> isLearnerEnrollment = (enrollment) => enrollment.Roles.Contains(UserRole.Learner);
             Func<CloudEnrollment, bool> isCourseFromCourseCatalog = (enrollment) => enrollment.Course.CourseCatalog != null;
             Func<CloudEnrollment, bool> isActiveStatus = (enrollment) => IsActiveCloudRegistration(enrollment) &&
-                    (enrollment.CoursePassingStatus == CoursePassingStatus.None
+                    (enrollment.CoursePassingStatus == CoursePassingStatus.Completed
                     || (!enrollment.Course.IsDeleted && (enrollment.Course.IsPublished || enrollment.Course.IsEnded)));
             enrollments = enrollments?.Where(enrollment => enrollment?.Course != null && isCourseFromCourseCatalog(enrollment) && isLearnerEnrollment(enrollment) && isActiveStatus(enrollment));
             return enrollments?.Select(e => MapToCourse(e.Course, e.IsPartOfTrainingPlan, e)).ToList();
@@ -107,7 +107,7 @@ namespace LMS.Models
         private bool IsActiveCloudRegistration(CloudEnrollment enrollment)
         {
             return enrollment != null
-                && (enrollment.RegistrationStatus == RegistrationStatus.None
+                && (enrollment.RegistrationStatus == RegistrationStatus.Active
                     || enrollment.RegistrationStatus == RegistrationStatus.Awaiting);        
         }
 
@@ -137,7 +137,7 @@ namespace LMS.Models
             switch (status)
             {
                 case OnPremRegistrationStatus.InWaitingList:
-                case OnPremRegistrationStatus.NotSpecified:
+                case OnPremRegistrationStatus.WaitForApproval:
                 case OnPremRegistrationStatus.WaitCourseInCourseFlow:
                 case OnPremRegistrationStatus.WaitForStartDate:
                     return true;

@@ -17,7 +17,7 @@ namespace LMS.Views
 			    refreshButton = new ToolbarItem {
 			        Icon = "arrowrefresh.png",
                     Order = ToolbarItemOrder.Primary,
-                    Text = Resources.AppResources.RefreshButton
+                    Text = LMS.Resources.AppResources.RefreshButton
 			    };
 			} 
 			else 

@@ -57,7 +57,7 @@ namespace LMS.Views
             CachedImage.Aspect = Aspect.AspectFill;
             CachedImage.SetValue(RelativeLayout.WidthConstraintProperty, Constraint.RelativeToParent(parent => parent.Width));
             CachedImage.SetValue(RelativeLayout.HeightConstraintProperty, Constraint.RelativeToParent(parent => parent.Height));
-            relativeLayout.Children.Add(CachedImage);
+            ((System.Collections.Generic.ICollection<View>)relativeLayout.Children).Add(CachedImage);
 
             outerStack.SetValue(RelativeLayout.YConstraintProperty, Constraint.RelativeToParent(parent => parent.Height * 0.08));
             outerStack.SetValue(RelativeLayout.XConstraintProperty, Constraint.RelativeToParent(parent => parent.Width * 0.25));
@@ -178,7 +178,7 @@ namespace LMS.Views
             formStack.Children.Add(loader);
 
             outerStack.Children.Add(formStack);
-            relativeLayout.Children.Add(outerStack);
+            ((System.Collections.Generic.ICollection<View>)relativeLayout.Children).Add(outerStack);
             scrollView.Content = relativeLayout;
             this.Content = scrollView;
         }

@@ -104,16 +104,16 @@ namespace LMS.WebServices
             var settings = await GetSettings(account);
             var statuses =
                 await
-                    new ODataClient(settings).For<CloudEnrollment>()
+                    new ODataClient(settings).For<CloudEnrollment>("Enrollments")
                         .Key(enrollmentId)
                         .Function("UserScormStatuses")
                         .Expand(e => new
                         {
-                            LastAttempt = e.LastAttempt
+                            Attempt = e.ScormUserStatuses.Select(s => s.Attempt)
                         })
                         .FindEntryAsync();
 
-            var scormStatuses = statuses.ScormStatuses.Select(MapToScormStatus).ToList();
+            var scormStatuses = statuses.ScormUserStatuses.Select(MapToScormStatus).ToList();
             return scormStatuses;
         }
 
@@ -249,6 +249,27 @@ namespace LMS.WebServices
                         })
                         .ExecuteAsScalarAsync<string>();
             return attemptStatus;
+        }
+
+        public async Task<AppModels.Course> GetCourseById(Account account, Guid courseId)
+        {
+            var settings = await GetSettings(account);
+            var enrollments = await new ODataClient(settings)
+                .For<CloudEnrollment>("Enrollments")
+                .Function("IncludeDeleted")
+                .Expand(e => new
+                {
+                    e.Course.SharepointWeb,
+                    e.Course.CourseCatalog
+                })
+                .FindEntriesAsync();
+
+            var course = _mappers.MapToCourses(enrollments.Where(e => e.CourseId == courseId)).FirstOrDefault();
+            if (course != null)
+            {
+                course.Image = GetCourseImage(course);
+            }
+            return course;
         }
 
         public async Task<CourseStatusEnum?> GetCourseStatus(Account account, string webServiceCourseId, bool isTrainingPlan)

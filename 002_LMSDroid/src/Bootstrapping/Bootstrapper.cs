@@ -5,6 +5,8 @@
 using Autofac;
 using LMS.Bootstrapping;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LMS.Droid.Bootstrapping.Bootstrapper))]
+
 namespace LMS.Droid.Bootstrapping
 {
     public class Bootstrapper : AutofacBootstrapper

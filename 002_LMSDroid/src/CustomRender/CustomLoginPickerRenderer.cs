@@ -14,6 +14,7 @@ using LMS.Views.CustomViews;
 using LMS.Droid.CustomRender;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedPicker), typeof(CustomLoginPickerRenderer))]
 
 namespace LMS.Droid.CustomRender
 {

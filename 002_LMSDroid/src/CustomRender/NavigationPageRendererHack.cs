@@ -18,6 +18,8 @@ using Xamarin.Forms.Platform.Android.AppCompat;
 using NavigationPageRenderer = Xamarin.Forms.Platform.Android.AppCompat.NavigationPageRenderer;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(NavigationPage), typeof(LMS.Droid.CustomRender.NavigationPageRendererHack))]
+
 namespace LMS.Droid.CustomRender
 {
     public class NavigationPageRendererHack : NavigationPageRenderer, View.IOnClickListener

@@ -120,7 +120,7 @@ namespace LMS.Droid.Services
                     var typeName = activeConnection.TypeName.ToUpper();
                     if (typeName.Contains("WIFI"))
                     {
-                        status = NetworkStatus.ReachableViaWiFi;
+                        status = NetworkStatus.ReachableViaWiFiNetwork;
                     }
                     else if (typeName.Contains("MOBILE"))
                     {
@@ -128,8 +128,8 @@ namespace LMS.Droid.Services
                     }
                     else
                     {
-                        // Any other connection type, such as Ethernet, is reported as LocalAdHoc.
-                        status = NetworkStatus.LocalAdHoc;
+                        // Any other connection type, such as Ethernet, is reported as an unknown network.
+                        status = NetworkStatus.ReachableViaUnknownNetwork;
                     }
                 }
             }
@@ -194,7 +194,7 @@ namespace LMS.Droid.Services
         /// </summary>
         public async Task<bool> IsReachableByWifi(string host, TimeSpan timeout)
         {
-            var result = InternetConnectionStatus() == NetworkStatus.ReachableViaWiFi;
+            var result = InternetConnectionStatus() == NetworkStatus.ReachableViaWiFiNetwork;
 
             if (result)
             {

@@ -44,6 +44,15 @@ namespace Android.OS
 
         public override SynchronizationContext CreateCopy() => this;
 
+        /// <summary>Drops the queued messages and the main thread, as when the process ends.</summary>
+        internal void Reset()
+        {
+            while (_queue.TryTake(out _))
+            {
+            }
+            ThreadId = -1;
+        }
+
         public void Post(Action action) => _queue.Add(action);
 
         /// <summary>Runs one queued message, waiting for one up to the timeout; false when none came.</summary>
