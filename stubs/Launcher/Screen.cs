@@ -301,10 +301,6 @@ namespace Launcher
                     return "progress " + Math.Round(progress.Progress * 100) + "%";
                 case BoxView box when box.Parent is AbsoluteLayout && AbsoluteLayout.GetLayoutFlags(box).HasFlag(AbsoluteLayoutFlags.WidthProportional):
                     return "progress " + Math.Round(AbsoluteLayout.GetLayoutBounds(box).Width * 100) + "%";
-                case WebView web:
-                    return "web: " + Web(web.Source);
-                case FFImageLoading.Forms.CachedImage cached:
-                    return Source(cached.Source);
                 case ListView list:
                     Busy |= list.IsRefreshing;
                     return null;
@@ -327,18 +323,6 @@ namespace Launcher
                     return null;
             }
             return "<image>";
-        }
-
-        static string Web(WebViewSource source)
-        {
-            switch (source)
-            {
-                case UrlWebViewSource url:
-                    return url.Url;
-                case HtmlWebViewSource html:
-                    return Start(html.Html);
-            }
-            return "";
         }
 
         public static string Start(string text, int length = 120)

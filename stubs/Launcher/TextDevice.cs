@@ -74,6 +74,8 @@ namespace Launcher
         {
             // A fresh process: nothing left of an app started earlier in this one (tests).
             Process.EndInPlace();
+            // The app's own storage folder exists, as on Android (here $HOME/Documents: .NET gives "" for a missing one).
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             MainLooper.Instance.Attach();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => _dialogs.Add(alert));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => _dialogs.Add(sheet));

@@ -26,6 +26,7 @@ namespace LMS.Tests
         public StartPageTests()
         {
             Xamarin.Forms.Forms.Init(null, null);
+            Android.OS.MainLooper.Instance.Attach();   // bindings hand changes on directly only on the main thread
             _model = new StartViewModel(_accounts, null, null);
             _page = new StartPage { BindingContext = _model };
         }
