@@ -64,6 +64,9 @@ namespace Launcher
         /// <summary>The last printed screen.</summary>
         public string Screen => _screen?.Text ?? "";
 
+        /// <summary>The web view on the screen, if any: tests raise what its page does (e.g. OnNavigating to a link) through it.</summary>
+        public HybridWebView WebView => _screen?.WebViews.FirstOrDefault();
+
         bool InBackground => _asleep || Activity.IsTaskInBackground;
 
         /// <summary>True once the app has finished (CloseApp) or `quit` was given.</summary>
@@ -149,6 +152,15 @@ namespace Launcher
                     _asleep = false;
                     Activity.PerformResume();
                     return null;
+                case "sleep":
+                    // Home: the activity is paused and the app sleeps.
+                    _asleep = true;
+                    Activity.PerformPause();
+                    return "the app went to the background";
+                case "net":
+                    // The connectivity broadcast to the receivers registered on the application context.
+                    ConnectivityManager.SetActiveNetwork(words.Length > 1 && words[1] == "on" ? "WIFI" : words.Length > 1 && words[1] == "off" ? null : throw new FormatException());
+                    return null;
             }
             if (InBackground)
                 return "the app is in the background: resume";
@@ -157,13 +169,14 @@ namespace Launcher
                 case "back":
                     if (dialog != null)
                         return Answer(dialog, null);
+                    if (Application.Current?.MainPage is MasterDetailPage menu && menu.IsPresented)
+                    {
+                        // The open drawer takes the back key and closes, as Android's drawer layout does.
+                        ((IElementController)menu).SetValueFromRenderer(MasterDetailPage.IsPresentedProperty, false);
+                        return null;
+                    }
                     Activity.OnBackPressed();
                     return InBackground ? "the app went to the background" : null;
-                case "sleep":
-                    // Home: the activity is paused and the app sleeps.
-                    _asleep = true;
-                    Activity.PerformPause();
-                    return "the app went to the background";
             }
             if (dialog != null)
                 return "an alert is open: answer it first (or back)";
@@ -181,10 +194,6 @@ namespace Launcher
                     return Refresh();
                 case "web":
                     return Web(words.Length > 1 ? words[1] : throw new FormatException(), words.Length > 2 ? words[2] : "");
-                case "net":
-                    // The connectivity broadcast to the receivers registered on the application context.
-                    ConnectivityManager.SetActiveNetwork(words.Length > 1 && words[1] == "on" ? "WIFI" : words.Length > 1 && words[1] == "off" ? null : throw new FormatException());
-                    return null;
             }
             throw new FormatException();
         }
@@ -323,7 +332,7 @@ namespace Launcher
 
         string Web(string name, string data)
         {
-            var web = _screen?.WebViews.FirstOrDefault();
+            var web = WebView;
             if (web == null)
                 return "no web view";
             // What the loaded page's script does: call a native function (its results go back to the page) or a callback.

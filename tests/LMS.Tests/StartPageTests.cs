@@ -25,6 +25,8 @@ namespace LMS.Tests
 
         public StartPageTests()
         {
+            // As in the app's process the Android project is loaded first: DependencyService scans the loaded assemblies once.
+            _ = typeof(LMS.Droid.MainActivity).Assembly;
             Xamarin.Forms.Forms.Init(null, null);
             Android.OS.MainLooper.Instance.Attach();   // bindings hand changes on directly only on the main thread
             _model = new StartViewModel(_accounts, null, null);

@@ -1,8 +1,10 @@
 /*
  * Part of the plain Android stand-in (see README): Xamarin.Forms' Android start-up. Init installs
  * the headless platform services (runtime platform Android, main thread = MainLooper), the device
- * info, the system resources provider, and registers the renderers that loaded assemblies export.
+ * info, the system resources provider, and registers the renderers and the dependencies that loaded
+ * assemblies declare (dependencies again on each start: the app may start more than once in a process).
  */
+using System.Linq;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms.Internals;
@@ -23,6 +25,11 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Xamarin.Forms.Platform.Android.ResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            var register = typeof(DependencyService).GetMethods().Single(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 1);
+            foreach (var dependency in Device.GetAssemblies().SelectMany(a => a.GetCustomAttributesData()).Where(a => a.AttributeType == typeof(DependencyAttribute)))
+            {
+                register.MakeGenericMethod((System.Type)dependency.ConstructorArguments[0].Value).Invoke(null, null);
+            }
             IsInitialized = true;
         }
     }
