@@ -20,20 +20,17 @@ namespace LMS.Tests
     [Collection("App")]
     public class AndroidTests : IDisposable
     {
-        readonly string _home = Directory.CreateTempSubdirectory("lms-android-").FullName;
-        readonly string _oldHome = Environment.GetEnvironmentVariable("HOME");
+        readonly TestHome _home = new TestHome();
 
         public AndroidTests()
         {
-            Environment.SetEnvironmentVariable("HOME", _home);
             Process.EndInPlace();
         }
 
         public void Dispose()
         {
             Process.EndInPlace();
-            Environment.SetEnvironmentVariable("HOME", _oldHome);
-            Directory.Delete(_home, true);
+            _home.Dispose();
         }
 
         [Fact]
@@ -95,8 +92,8 @@ namespace LMS.Tests
             Assert.True(service.ExtractArchiveToTempFolder("course.zip", 7));
             Assert.Equal("<manifest/>", service.GetMainfest(7));
             Assert.Equal(big, File.ReadAllText(service.GetFullTempPath(7) + "res/img/big.txt"));
-            Assert.False(File.Exists(Path.Combine(_home, "Temp", "outside.txt")));
-            Assert.False(Directory.Exists(Path.Combine(_home, "Temp", "70")));
+            Assert.False(File.Exists(Path.Combine(_home.Path, "Documents", "Temp", "outside.txt")));
+            Assert.False(Directory.Exists(Path.Combine(_home.Path, "Documents", "Temp", "70")));
 
             // Extracting another course removes the previous one's files.
             service.ExtractArchiveToTempFolder("course.zip", 8);

@@ -15,20 +15,17 @@ namespace LMS.Tests
     [Collection("App")]
     public class LauncherTests : IDisposable
     {
-        readonly string _home = Directory.CreateTempSubdirectory("lms-launcher-").FullName;
-        readonly string _oldHome = Environment.GetEnvironmentVariable("HOME");
+        readonly TestHome _home = new TestHome();
         readonly TextDevice _device = new TextDevice();
 
         public LauncherTests()
         {
-            Environment.SetEnvironmentVariable("HOME", _home);
         }
 
         public void Dispose()
         {
             _device.Dispose();
-            Environment.SetEnvironmentVariable("HOME", _oldHome);
-            Directory.Delete(_home, true);
+            _home.Dispose();
         }
 
         [Fact]

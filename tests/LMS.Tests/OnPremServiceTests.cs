@@ -33,15 +33,13 @@ namespace LMS.Tests
         const string Listening = "5c000000-0000-0000-0000-000000000031";
         const string Answering = "5c000000-0000-0000-0000-000000000032";
 
-        readonly string _home = Directory.CreateTempSubdirectory("lms-onprem-").FullName;
-        readonly string _oldHome = Environment.GetEnvironmentVariable("HOME");
+        readonly TestHome _home = new TestHome();
         readonly OnPremServiceRepository _repository = new OnPremServiceRepository(new Mappers(), new CustomHttpClient());
         WebApplication _server;
         Account _account;
 
         public async Task InitializeAsync()
         {
-            Environment.SetEnvironmentVariable("HOME", _home);
             _server = ServerHost.Create(0);
             await _server.StartAsync();
             _account = new Account
@@ -56,8 +54,7 @@ namespace LMS.Tests
         public async Task DisposeAsync()
         {
             await _server.DisposeAsync();
-            Environment.SetEnvironmentVariable("HOME", _oldHome);
-            Directory.Delete(_home, true);
+            _home.Dispose();
         }
 
         [Fact]
