@@ -94,7 +94,8 @@ namespace LMS.ViewModels
 		{
 			SupportedLocaleItems = SupportedCultures.Select(_localeViewModelFactory).ToList();
             var currentCulture = _settingService.GetCurrentCultureInfo();
-		    var current = SupportedLocaleItems.FirstOrDefault(
+		    var current = SupportedLocaleItems.FirstOrDefault(locale => locale.LanguageCode == currentCulture.Name)
+		        ?? SupportedLocaleItems.FirstOrDefault(
 		        locale => locale.LanguageCode == currentCulture.TwoLetterISOLanguageName)
 		        ?? SupportedLocaleItems[0];
 			current.IsSelected = true;
@@ -117,6 +118,7 @@ namespace LMS.ViewModels
 
 		void ReloadMainPage()
 		{
+			(Application.Current.MainPage.BindingContext as MainViewModel)?.UnSubscribeAllEvents();
 			_navigator.ChangeMainPage<MainViewModel>(null).Initialize();
 		}
 	}

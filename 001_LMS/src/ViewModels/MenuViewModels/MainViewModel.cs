@@ -422,7 +422,7 @@ namespace LMS.ViewModels.MenuViewModels
             });
         }
 
-        private void UnSubscribeAllEvents()
+        public void UnSubscribeAllEvents()
         {
             _network.ReachabilityChanged -= ReachabilityChanged;
             MessagingCenter.Unsubscribe<App, Guid>(this, "CourseOpenEventMessage");
