@@ -15,6 +15,9 @@ namespace LMS.Tests
     [Collection("App")]
     public abstract class JobTest : IAsyncLifetime
     {
+        /// <summary>The seeded on-prem site on the server replacement that the configuration names.</summary>
+        protected static readonly string Site = AppConstants.CloudBaseUrl + "/sites/contoso";
+
         protected readonly TestHome Home = new TestHome();
         protected readonly TextDevice Device = new TextDevice();
         WebApplication _server;

@@ -30,7 +30,7 @@ namespace LMS.Tests
                 Device.Execute("answer Cancel");
             }
 
-            Assert.Contains("web: http://127.0.0.1:5080/sites/contoso/courses/c1000000-0000-0000-0000-000000000003", Device.Execute(Link + "3"));
+            Assert.Contains($"web: {Site}/courses/c1000000-0000-0000-0000-000000000003", Device.Execute(Link + "3"));
         }
 
         [Fact]
@@ -65,8 +65,8 @@ namespace LMS.Tests
             Device.Execute("back");
             Tap("Company Intranet Guide");
             Tap("Open your course");
-            Device.WebView.OnNavigating("http://127.0.0.1:5080/sites/contoso/courses/help");
-            Assert.Contains("web: http://127.0.0.1:5080/sites/contoso/courses/help", Device.Execute("show"));
+            Device.WebView.OnNavigating($"{Site}/courses/help");
+            Assert.Contains($"web: {Site}/courses/help", Device.Execute("show"));
             Assert.Contains("courses/c1000000-0000-0000-0000-000000000006", Device.Execute("back"));
             Assert.Contains("Open your course", Device.Execute("back"));
         }

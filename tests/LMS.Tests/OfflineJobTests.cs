@@ -6,7 +6,7 @@ namespace LMS.Tests
     /// <summary>Jobs 8, 9, 13 and 14: a course's LMS page, download behind the licence, the network and the sync status.</summary>
     public class OfflineJobTests : CourseJobTest
     {
-        const string IntranetPage = "web: http://127.0.0.1:5080/sites/contoso/courses/c1000000-0000-0000-0000-000000000006";
+        static readonly string IntranetPage = "web: " + Site + "/courses/c1000000-0000-0000-0000-000000000006";
 
         [Fact]
         public void ACourseOpensItsLmsPageStraightFromTheListWithEncryptedCredentials()

@@ -53,7 +53,7 @@ namespace LMS.Tests
         {
             SignInOnPrem();
             var screen = Tap("Workplace Safety");
-            Assert.Contains("web: http://127.0.0.1:5080/sites/contoso/courses/c1000000-0000-0000-0000-000000000001", screen);
+            Assert.Contains($"web: {Site}/courses/c1000000-0000-0000-0000-000000000001", screen);
             Assert.Contains("== Current training ==", Device.Execute("back"));
 
             OpenSettings();

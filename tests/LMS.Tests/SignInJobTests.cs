@@ -38,11 +38,11 @@ namespace LMS.Tests
             Assert.Contains("<error.png>", screen);
             Assert.Contains("button: Login  (disabled)", screen);
 
-            screen = Type("(Site URL)", "htp:/127.0.0.1:5080/sites/contoso");
+            screen = Type("(Site URL)", Site.Replace("http://", "htp:/"));
             Assert.Contains("<error.png>", screen);
             Assert.Contains("button: Login  (disabled)", screen);
 
-            screen = Type("(Site URL)", "http://127.0.0.1:5080/sites/contoso");
+            screen = Type("(Site URL)", Site);
             Assert.DoesNotContain("<error.png>", screen);
             screen = Tap("button: Login");
             Assert.Contains("(Password)", screen);
@@ -100,7 +100,7 @@ namespace LMS.Tests
             var screen = Tap("Sign out");
             Assert.Contains("entry: \"CONTOSO\\jdoe\"", screen);
             screen = Tap("button: Login");
-            Assert.Contains("picker: Select a site: http://127.0.0.1:5080/sites/contoso ", screen);
+            Assert.Contains($"picker: Select a site: {Site} ", screen);
             Assert.Contains("entry: \"\"  (Password)", screen);
 
             screen = Restart();

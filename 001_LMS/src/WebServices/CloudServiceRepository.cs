@@ -47,15 +47,7 @@ namespace LMS.WebServices
         public async Task<AppModels.AllTrainingsResult> GetAllCourses(Account account)
         {
             var settings = await GetSettings(account);
-            var enrollmentsTask = new ODataClient(settings)
-                .For<CloudEnrollment>("Enrollments")
-                .Function("IncludeDeleted")
-                .Expand(e => new
-                {
-                    e.Course.SharepointWeb,
-                    e.Course.CourseCatalog
-                })
-                .FindEntriesAsync();
+            var enrollmentsTask = GetEnrollments(settings);
 
             var client = await GetHttpClient(account);
             string query = AppConstants.CloudOdataBaseUrl + "/TrainingPlans/IncludeDeleted()?$expand=Courses";
@@ -78,6 +70,19 @@ namespace LMS.WebServices
                 AllCourses = courses,
                 TrainingPlansMapping = mappingList.ToDictionary(t => t.Id.ToString(), t => t.Courses.Select(c => c.CourseId.ToString()))
             };
+        }
+
+        private Task<IEnumerable<CloudEnrollment>> GetEnrollments(ODataClientSettings settings)
+        {
+            return new ODataClient(settings)
+                .For<CloudEnrollment>("Enrollments")
+                .Function("IncludeDeleted")
+                .Expand(e => new
+                {
+                    e.Course.SharepointWeb,
+                    e.Course.CourseCatalog
+                })
+                .FindEntriesAsync();
         }
 
         private string GetCourseImage(AppModels.Course course)
@@ -254,15 +259,7 @@ namespace LMS.WebServices
         public async Task<AppModels.Course> GetCourseById(Account account, Guid courseId)
         {
             var settings = await GetSettings(account);
-            var enrollments = await new ODataClient(settings)
-                .For<CloudEnrollment>("Enrollments")
-                .Function("IncludeDeleted")
-                .Expand(e => new
-                {
-                    e.Course.SharepointWeb,
-                    e.Course.CourseCatalog
-                })
-                .FindEntriesAsync();
+            var enrollments = await GetEnrollments(settings);
 
             var course = _mappers.MapToCourses(enrollments.Where(e => e.CourseId == courseId)).FirstOrDefault();
             if (course != null)
