@@ -11,6 +11,12 @@ namespace LMS.Tests
         protected const string NotOffline = "This course is not available offline.";
         protected const string NoLongerAvailable = "This course is no longer available.";
 
+        /// <summary>A script call's answer is handled off the main thread: wait longer for the queue to settle before reading the screen.</summary>
+        protected CourseJobTest()
+        {
+            Device.Quiet = TimeSpan.FromMilliseconds(800);
+        }
+
         /// <summary>Signs in, turns "open course in app" on in Settings and comes back to the course list through Sync.</summary>
         protected string SignInWithCoursesInApp()
         {
