@@ -64,7 +64,7 @@ namespace Launcher
         /// <summary>The last printed screen.</summary>
         public string Screen => _screen?.Text ?? "";
 
-        /// <summary>The web view on the screen, if any: tests raise what its page does (e.g. OnNavigating to a link) through it.</summary>
+        /// <summary>The web view on the screen, if any: tests read what it loaded through it.</summary>
         public HybridWebView WebView => _screen?.WebViews.FirstOrDefault();
 
         bool InBackground => _asleep || Activity.IsTaskInBackground;
@@ -100,7 +100,7 @@ namespace Launcher
             }
             catch (FormatException)
             {
-                Note("usage: tap N | type N TEXT | pick N I | answer TEXT | back | up | refresh | web NAME DATA | net on|off | open URL | sleep | resume | show | quit");
+                Note("usage: tap N | type N TEXT | pick N I | answer TEXT | back | up | refresh | web NAME DATA | link URL | net on|off | open URL | sleep | resume | show | quit");
             }
             return IsFinished ? "" : Print();
         }
@@ -194,6 +194,8 @@ namespace Launcher
                     return Refresh();
                 case "web":
                     return Web(words.Length > 1 ? words[1] : throw new FormatException(), words.Length > 2 ? words[2] : "");
+                case "link":
+                    return Link(words.Length > 1 ? string.Join(" ", words.Skip(1)) : throw new FormatException());
             }
             throw new FormatException();
         }
@@ -341,6 +343,16 @@ namespace Launcher
             if (!web.TryGetCallback(name, out var callback))
                 return "no function " + name;
             callback(data);
+            return null;
+        }
+
+        string Link(string url)
+        {
+            var web = WebView;
+            if (web == null)
+                return "no web view";
+            // A link in the shown page is touched: the renderer reports the address the page starts loading.
+            web.OnNavigating(url);
             return null;
         }
 

@@ -3,7 +3,9 @@
  * and the rules that turn it, with the attempts the app posts, into the answers: registrations and
  * their course statuses, training plans (curricula) with their course order and prerequisites,
  * scorm statuses (attempt count, final attempt), and the registration that is completed once every
- * scorm of its course has a completed final attempt. Posted attempts live in memory.
+ * scorm of its course has a completed final attempt. Each posted attempt saves the registrations
+ * (with their attempts and statuses) to $HOME/lms-server.json, which replaces the seed's at the
+ * next start; with no such file the store starts from the seed.
  */
 using System;
 using System.Collections.Generic;
@@ -116,6 +118,7 @@ namespace LmsServer
         readonly object _lock = new object();
         readonly string _folder;
         readonly Seed _seed;
+        readonly string _saved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "lms-server.json");
 
         public Store(string folder)
         {
@@ -127,6 +130,12 @@ namespace LmsServer
                     registration.Id = registration.Id == Guid.Empty ? Guid.NewGuid() : registration.Id;
                     registration.Attempts.ForEach(a => { a.CourseId = registration.CourseId; a.LoginName = user.Login; });
                 }
+            if (File.Exists(_saved))
+            {
+                var saved = JsonSerializer.Deserialize<Dictionary<string, List<Registration>>>(File.ReadAllText(_saved), Json);
+                foreach (var user in _seed.Users.Where(u => saved.ContainsKey(u.Login)))
+                    user.Registrations = user.Registrations.Select(r => saved[user.Login].FirstOrDefault(s => s.CourseId == r.CourseId) ?? r).ToList();
+            }
         }
 
         public string ServiceRoute => _seed.ServiceRoute;
@@ -241,6 +250,8 @@ namespace LmsServer
                     registration.Status = RegistrationStatus.CourseCompleted;
                     registration.CompletedDate = DateTime.UtcNow;
                 }
+                File.WriteAllText(_saved + ".tmp", JsonSerializer.Serialize(_seed.Users.ToDictionary(u => u.Login, u => u.Registrations), Json));
+                File.Move(_saved + ".tmp", _saved, true);
                 return (200, stored.Copy());
             }
         }

@@ -65,8 +65,7 @@ namespace LMS.Tests
             Device.Execute("back");
             Tap("Company Intranet Guide");
             Tap("Open your course");
-            Device.WebView.OnNavigating($"{Site}/courses/help");
-            Assert.Contains($"web: {Site}/courses/help", Device.Execute("show"));
+            Assert.Contains($"web: {Site}/courses/help", Device.Execute($"link {Site}/courses/help"));
             Assert.Contains("courses/c1000000-0000-0000-0000-000000000006", Device.Execute("back"));
             Assert.Contains("Open your course", Device.Execute("back"));
         }
