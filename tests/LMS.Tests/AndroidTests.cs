@@ -88,6 +88,7 @@ namespace LMS.Tests
             zip.Position = 0;
             var service = new FileServiceAndroid();
             service.SaveScormPackage(zip, "course.zip");
+            Assert.Equal(zip.ToArray(), File.ReadAllBytes(Path.Combine(_home.Path, "Documents", "course.zip")));
 
             Assert.True(service.ExtractArchiveToTempFolder("course.zip", 7));
             Assert.Equal("<manifest/>", service.GetMainfest(7));

@@ -101,15 +101,12 @@ namespace LMS.Droid.Services
             string filePath = $"{_personalFolder}/{archiveName}";
 
             int bufferSize = 2048;
-            byte[] buffer = new byte[bufferSize];
 
             // File.Create overwrites an existing archive of the same name.
             using (FileStream destinationStream = File.Create(filePath))
             {
                 // Copies from the stream's current position to its end.
-                packageStream.CopyTo(destinationStream);
-
-                destinationStream.Write(buffer, 0, bufferSize);
+                packageStream.CopyTo(destinationStream, bufferSize);
             }
 
             // The method takes ownership of the caller's stream and disposes it here.

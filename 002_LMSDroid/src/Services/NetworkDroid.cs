@@ -171,12 +171,12 @@ namespace LMS.Droid.Services
 
         /// <summary>
         /// Resolves the host name through DNS on a thread-pool thread. True means the name
-        /// resolved, not that the host answers. Exceptions other than UnknownHostException fault
-        /// the task.
+        /// resolved within the timeout, not that the host answers. Exceptions other than
+        /// UnknownHostException fault the task.
         /// </summary>
-        public Task<bool> IsReachable(string host, TimeSpan timeout)
+        public async Task<bool> IsReachable(string host, TimeSpan timeout)
         {
-            return Task.Run(() => {
+            var lookup = Task.Run(() => {
                 try
                 {
                     return InetAddress.GetByName(host) != null;
@@ -186,6 +186,7 @@ namespace LMS.Droid.Services
                     return false;
                 }
             });
+            return await Task.WhenAny(lookup, Task.Delay(timeout)) == lookup && await lookup;
         }
 
         /// <summary>
