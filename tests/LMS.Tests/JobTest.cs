@@ -20,18 +20,18 @@ namespace LMS.Tests
 
         protected readonly TestHome Home = new TestHome();
         protected readonly TextDevice Device = new TextDevice();
-        WebApplication _server;
+        protected WebApplication Server;
 
         public async Task InitializeAsync()
         {
-            _server = ServerHost.Create(new Uri(AppConstants.CloudBaseUrl).Port);
-            await _server.StartAsync();
+            Server = ServerHost.Create(new Uri(AppConstants.CloudBaseUrl).Port);
+            await Server.StartAsync();
         }
 
         public async Task DisposeAsync()
         {
             Device.Dispose();
-            await _server.DisposeAsync();
+            await Server.DisposeAsync();
             Home.Dispose();
         }
 

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Xunit;
 
 namespace LMS.Tests
@@ -31,6 +32,10 @@ namespace LMS.Tests
             }
 
             Assert.Contains($"web: {Site}/courses/c1000000-0000-0000-0000-000000000003", Device.Execute(Link + "3"));
+
+            // The site does not answer.
+            Task.Run(() => Server.StopAsync()).Wait();
+            Assert.Contains(NoLongerAvailable, Device.Execute(Link + "3"));
         }
 
         [Fact]

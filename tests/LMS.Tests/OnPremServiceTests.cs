@@ -12,6 +12,7 @@ using LMS.Droid.Services;
 using LMS.Interfaces;
 using LMS.Models;
 using LMS.Models.Enums;
+using LMS.Resources;
 using LMS.Services;
 using LMS.WebServices;
 using LmsServer;
@@ -68,6 +69,10 @@ namespace LMS.Tests
             _account.Password = "wrong";
             var error = await Assert.ThrowsAsync<WebRequestException>(() => _repository.LoginUser(_account));
             Assert.Equal(HttpStatusCode.Unauthorized, error.Code);
+
+            // A user name without its domain is the site's to refuse.
+            var result = await new AccountService(null, null, new Repositories(_repository), null).LoginOnPremUser("jdoe", "Passw0rd", _account.BaseUrl);
+            Assert.Equal(AppResources.LoginErrorMessage, result.ErrorMessage);
         }
 
         [Fact]

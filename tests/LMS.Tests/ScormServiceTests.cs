@@ -94,6 +94,29 @@ namespace LMS.Tests
             Assert.Equal("new", service.ReCreateContext(old, new ProcessResult { NewState = "new" }).State);
         }
 
+        [Fact]
+        public void AnAttemptIsSavedInOrderBeforeItsCallReturnsAndAFailedSaveIsReported()
+        {
+            var saved = new List<string>();
+            var db = Fake<IDbRepository>.Of(("UpdateAttempt", a =>
+            {
+                if ((string)a[1] == "bad")
+                    throw new InvalidOperationException();
+                saved.Add((string)a[1]);
+                return null;
+            }));
+            var insights = Fake<IInsightService>.Of();
+            var engine = Fake<IScormEngine>.Of(("ProcessJavaScriptCallBack", a => new ProcessResult { NewState = (string)a[1] }));
+            var service = new ScormService(db, engine, Fake<IFileService>.Of(), insights, Fake<IIndex<WebServiceTypeEnum, IWebServiceRepository>>.Of());
+
+            service.ProcessScorm(null, "first", 3, false);
+            service.ProcessScorm(null, "second", 3, false);
+            Assert.Equal(new[] { "first", "second" }, saved);
+
+            Assert.Null(service.ProcessScorm(null, "bad", 3, false));
+            Assert.Contains("Report", Fake<IInsightService>.CallsOf(insights));
+        }
+
         static ScormViewModel Module(CompletionStatus status, bool canStart, WebServiceTypeEnum type, IScormService service, IDialogProvider dialogs = null)
         {
             var userStatus = Fake<IScormUserStatus>.Of(("get_Status", a => status), ("get_CanStartAttempt", a => canStart),

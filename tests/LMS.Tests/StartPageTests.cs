@@ -57,6 +57,21 @@ namespace LMS.Tests
 
             login.Text = "user@company.com";
             Assert.True(_model.IsLoginValid);
+
+            login.Text = null;
+            Assert.False(_model.IsLoginValid);
+        }
+
+        [Fact]
+        public void PickerShowsANullDisplayValueAsEmptyAndKeepsItsObjectWhenItsItemsAreRebuilt()
+        {
+            var sites = new List<Tuple<string, string>> { Tuple.Create("a", (string)null), Tuple.Create("b", "B") };
+            var picker = new ExtendedPicker { ItemsSource = sites, DisplayProperty = "Item2", SelectedItem = sites[1] };
+            Assert.Equal(new[] { "", "B" }, picker.Items);
+
+            picker.FontSize = 20;
+            Assert.Same(sites[1], picker.SelectedItem);
+            Assert.Equal(1, picker.SelectedIndex);
         }
 
         [Fact]

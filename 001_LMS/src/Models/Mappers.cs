@@ -398,7 +398,7 @@ namespace LMS.Models
         private string GetBaseUrl(string serviceBaseUrl)
         {
             Uri uri = new Uri(serviceBaseUrl);
-            return uri.AbsoluteUri.Replace(uri.AbsolutePath, "");
+            return uri.GetLeftPart(UriPartial.Authority);
         }
 
         public CourseStatusEnum? GetCourseStatus(OnPremCourseStatus courseStatus)

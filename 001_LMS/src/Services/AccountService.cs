@@ -194,7 +194,7 @@ namespace LMS.Services
             }
 
             var startIndex = GetStartIndex(login);
-            var result = login.Substring(0, startIndex);
+            var result = startIndex < 0 ? string.Empty : login.Substring(0, startIndex);
             return result;
         }
 

@@ -227,12 +227,12 @@ namespace LMS.Services
             }
         }
         
-        public Task<Course> GetCourse(Guid courseId)
+        public async Task<Course> GetCourse(Guid courseId)
         {
             try
             {
                 var account = _dbRepository.GetActiveAccount();
-                return _webServiceRepository[account.WebServiceType].GetCourseById(account, courseId);
+                return await _webServiceRepository[account.WebServiceType].GetCourseById(account, courseId);
             }
             catch (Exception e)
             {

@@ -82,11 +82,12 @@ namespace LMS.Services
             if (baseUrl != null)
             {
                 var uri = new Uri(baseUrl);
-                serviceArchivePath = uri.AbsoluteUri.Replace(uri.AbsolutePath, "") + serviceArchivePath;
+                serviceArchivePath = uri.GetLeftPart(UriPartial.Authority) + serviceArchivePath;
             }
 
             var uriPath = $"{serviceArchivePath}/imsmanifest.xml";
             var response = await client.GetAsync(uriPath);
+            response.EnsureSuccessStatusCode();
 
             return await response.Content.ReadAsStringAsync();
         }
@@ -315,9 +316,9 @@ namespace LMS.Services
             }
         }
 
-        async void UpdateAttempt(string newState, int attemptId, AttemptResult attemptResult = null)
+        void UpdateAttempt(string newState, int attemptId, AttemptResult attemptResult = null)
         {
-            await Task.Run(() => _dbRepository.UpdateAttempt(attemptId, newState, attemptResult));
+            _dbRepository.UpdateAttempt(attemptId, newState, attemptResult);
         }
     }
 }

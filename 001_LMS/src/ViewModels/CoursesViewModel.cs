@@ -100,7 +100,7 @@ namespace LMS.ViewModels
 				? new Command(RefreshCourses)
 				: new Command(GetCourses);
 
-			_visibleCoursesType = VisibleCourseType.All;
+			_visibleCoursesType = VisibleCourseType.CurrentTraining;
 
 			Courses = new ObservableRangeCollection<CourseViewModel>();
 
@@ -280,6 +280,7 @@ namespace LMS.ViewModels
 			{
 				_allCourses = new List<CourseViewModel>();
 				SetCoursesByStatus();
+				await _dialogProvider.DisplayAlert(AppResources.ErrorMessage, AppResources.DefaultErrorMessage, AppResources.CancelText);
 			}
 		}
 

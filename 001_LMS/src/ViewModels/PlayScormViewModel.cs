@@ -105,7 +105,7 @@ namespace LMS.ViewModels
             {
                 var uri = new Uri(account.BaseUrl);
 
-                return uri.AbsoluteUri.Replace(uri.AbsolutePath, "") + handlerUrl;
+                return uri.GetLeftPart(UriPartial.Authority) + handlerUrl;
             }
             return handlerUrl;
         }

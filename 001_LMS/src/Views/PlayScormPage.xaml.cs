@@ -166,7 +166,7 @@ namespace LMS.Views
             }
             else
             {
-                _hybridWebView.LoadContent(url, viewModel.ContentPath);
+                _hybridWebView.LoadContent(code, viewModel.ContentPath);
             }
         }
 

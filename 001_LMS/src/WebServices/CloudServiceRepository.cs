@@ -36,7 +36,7 @@ namespace LMS.WebServices
         public async Task<List<Tuple<WebServiceTypeEnum, string>>> GetBaseUrls(string login)
         {
             var client = new HttpClient();
-            var result = await client.GetAsync(CloudDiscoveryServiceUrl + login.ToLower());
+            var result = await client.GetAsync(CloudDiscoveryServiceUrl + Uri.EscapeDataString(login.ToLower()));
             result.EnsureSuccessStatusCode();
 
             var cloudTenant = JsonConvert.DeserializeObject<List<CloudServiceUrl>>(await result.Content.ReadAsStringAsync());

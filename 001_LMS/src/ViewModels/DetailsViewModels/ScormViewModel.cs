@@ -149,8 +149,7 @@ namespace LMS.ViewModels.DetailsViewModels
                     {
                         errorMessage = AppResources.OutOfAttemptMessage;
                     }
-
-                    if (!this.Scorm.ScormUserStatus.IsTimeoutElapsed)
+                    else if (!this.Scorm.ScormUserStatus.IsTimeoutElapsed)
                     {
                         errorMessage = AppResources.TimeOutNotElapsedMessage;
                     }

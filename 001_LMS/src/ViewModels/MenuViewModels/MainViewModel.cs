@@ -378,16 +378,16 @@ namespace LMS.ViewModels.MenuViewModels
         {
             bool isNewStateOnline = IsReachableNetworkState(status);
             IsOnline = isNewStateOnline;
+            foreach (var item in MasterPageItems.Where(item => item.IsOnlyOnline))
+            {
+                item.IsEnabled = IsOnline;
+            }
             bool isOldStateOnline = IsReachableNetworkState(_connectionStatus);
             if ((App.IsAppActive || Device.OS != TargetPlatform.Android) && isNewStateOnline != isOldStateOnline)
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     SelectChildItem(_refreshItem);
                     await SetAllCoursesWithSync(!isNewStateOnline && Device.OS == TargetPlatform.Android);
-                    foreach (var item in MasterPageItems.Where(item => item.IsOnlyOnline))
-                    {
-                        item.IsEnabled = IsOnline;
-                    }
                 });
             _connectionStatus = status;
         }

@@ -30,6 +30,11 @@ namespace LMS.Views.Behaviors {
 
 		void HandleTextChanged (object sender, TextChangedEventArgs e)
 		{
+			if (e.NewTextValue == null) {
+				IsValid = false;
+				return;
+			}
+
 			bool isMatch = Regex.IsMatch (e.NewTextValue, PartsMatch, RegexOptions.IgnoreCase,
 				new TimeSpan (0, 0, 0, 0, 250));
 			bool isEmailMatch = Regex.IsMatch (e.NewTextValue, EmailPattern, RegexOptions.IgnoreCase,

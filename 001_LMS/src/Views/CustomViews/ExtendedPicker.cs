@@ -170,6 +170,8 @@ namespace LMS.Views.CustomViews
 
             PropertyInfo displayProperty = null;
             int selectedItemIndex = 0;
+            // Clearing the items sets the index to -1 and so SelectedItem to null: the object to reselect is kept first.
+            var selectedItem = picker.SelectedItem;
 
             picker.Items?.Clear();
 
@@ -189,8 +191,8 @@ namespace LMS.Views.CustomViews
                         if (displayProperty == null) throw new Exception($"{picker.DisplayProperty} is not a property of {item.GetType().FullName}");
                     }
 
-                    // The property value's own ToString supplies the text.
-                    stringVal = displayProperty.GetValue(item).ToString();
+                    // The property value's own ToString supplies the text; a null value shows as empty.
+                    stringVal = displayProperty.GetValue(item)?.ToString() ?? string.Empty;
                 }
                 else
                 {
@@ -200,7 +202,7 @@ namespace LMS.Views.CustomViews
                 picker.Items.Add(stringVal);
                 // Same reference check as in OnSelectedItemChanged; for a selected object at
                 // position 2 the index is set when the counter reaches 2.
-                if (picker.SelectedItem != null && picker.SelectedItem == item) picker.SelectedIndex = selectedItemIndex;
+                if (selectedItem != null && selectedItem == item) picker.SelectedIndex = selectedItemIndex;
                 selectedItemIndex++;
             }
         }
