@@ -49,8 +49,8 @@ namespace LMS.Tests
             }
         }
 
-        static ScormService Service(IDbRepository db, IFileService files = null) =>
-            new ScormService(db, Fake<IScormEngine>.Of(), files ?? Fake<IFileService>.Of(), Fake<IInsightService>.Of(),
+        static ScormService Service(IDbRepository db, IFileService files = null, IScormEngine engine = null, IInsightService insights = null) =>
+            new ScormService(db, engine ?? Fake<IScormEngine>.Of(), files ?? Fake<IFileService>.Of(), insights ?? Fake<IInsightService>.Of(),
                 Fake<IIndex<WebServiceTypeEnum, IWebServiceRepository>>.Of());
 
         [Fact]
@@ -107,7 +107,7 @@ namespace LMS.Tests
             }));
             var insights = Fake<IInsightService>.Of();
             var engine = Fake<IScormEngine>.Of(("ProcessJavaScriptCallBack", a => new ProcessResult { NewState = (string)a[1] }));
-            var service = new ScormService(db, engine, Fake<IFileService>.Of(), insights, Fake<IIndex<WebServiceTypeEnum, IWebServiceRepository>>.Of());
+            var service = Service(db, engine: engine, insights: insights);
 
             service.ProcessScorm(null, "first", 3, false);
             service.ProcessScorm(null, "second", 3, false);
