@@ -1,5 +1,6 @@
 using System;
 using LMS.Bootstrapping;
+using LMS.Constants;
 using Xamarin;
 using Xamarin.Forms;
 
@@ -23,7 +24,7 @@ namespace LMS
 
 				public void OnCourseOpen (Guid courseId)
 				{
-						MessagingCenter.Send (this, "CourseOpenEventMessage", courseId);
+						MessagingCenter.Send (this, AppConstants.CourseOpenEventMessage, courseId);
 				}
 
 				public static bool IsAppActive { get; private set; }

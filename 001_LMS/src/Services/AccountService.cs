@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Autofac.Features.Indexed;
 using FFImageLoading.Cache;
 using FFImageLoading.Forms;
+using LMS.Constants;
 using LMS.DAL.Entities;
 using LMS.Interfaces;
 using LMS.Models.AppModels;
@@ -208,7 +209,7 @@ namespace LMS.Services
 
         bool IsEmailLogin(string login)
         {
-            var result = Regex.IsMatch(login, @"^\S+@\S+$", RegexOptions.IgnoreCase);
+            var result = Regex.IsMatch(login, AppConstants.EmailRegex, RegexOptions.IgnoreCase);
             return result;
         }
     }

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Garbetro.SCORM.Engine;
 using Garbetro.SCORM.Entities;
 using Garbetro.SCORM.Standards.ActivityTree;
+using LMS.Constants;
 using LMS.DAL.Entities;
 using LMS.Interfaces;
 using System.Net.Http;
@@ -85,7 +86,7 @@ namespace LMS.Services
                 serviceArchivePath = uri.GetLeftPart(UriPartial.Authority) + serviceArchivePath;
             }
 
-            var uriPath = $"{serviceArchivePath}/imsmanifest.xml";
+            var uriPath = $"{serviceArchivePath}/{AppConstants.ManifestFileName}";
             var response = await client.GetAsync(uriPath);
             response.EnsureSuccessStatusCode();
 

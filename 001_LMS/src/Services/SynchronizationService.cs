@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Autofac.Features.Indexed;
 using Garbetro.SCORM.Engine;
 using Garbetro.SCORM.Entities;
+using LMS.Constants;
 using LMS.DAL.Entities;
 using LMS.Helpers;
 using LMS.Interfaces;
@@ -419,7 +420,7 @@ namespace LMS.Services
             await Task.Delay(1000);
             if (_dbRepository.GetNotSynchronizedAttempts().Count == 0)
             {
-                MessagingCenter.Send(this, "SyncStatusArgs", true);
+                MessagingCenter.Send(this, AppConstants.SyncStatusArgs, true);
             }
         }
 

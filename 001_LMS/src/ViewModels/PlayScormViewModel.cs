@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using Garbetro.SCORM.Engine;
 using Garbetro.SCORM.Standards.ActivityTree;
+using LMS.Constants;
 using LMS.DAL.Entities;
 using LMS.Interfaces;
 using LMS.Models.AppModels;
@@ -36,7 +37,7 @@ namespace LMS.ViewModels
 
         public PlayScormViewModel(IFileService fileService, IScormService scormService, INavigator navigator, IAccountService accountService)
         {
-            MessagingCenter.Send(this, "SyncStatusArgs", false);
+            MessagingCenter.Send(this, AppConstants.SyncStatusArgs, false);
             _fileService = fileService;
             _scormService = scormService;
             _navigator = navigator;

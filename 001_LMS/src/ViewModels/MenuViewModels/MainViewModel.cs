@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using LMS.Constants;
 using LMS.Helpers;
 using LMS.Interfaces;
 using LMS.Models.AppModels;
@@ -357,11 +358,11 @@ namespace LMS.ViewModels.MenuViewModels
         private async void CheckSyncStatus()
         {
             IsSynced = await _synchronizationService.GetSyncStatus();
-            MessagingCenter.Subscribe<SynchronizationService, bool>(this, "SyncStatusArgs", (service, isSynced) =>
+            MessagingCenter.Subscribe<SynchronizationService, bool>(this, AppConstants.SyncStatusArgs, (service, isSynced) =>
             {
                 IsSynced = isSynced;
             });
-            MessagingCenter.Subscribe<PlayScormViewModel, bool>(this, "SyncStatusArgs", (service, isSynced) =>
+            MessagingCenter.Subscribe<PlayScormViewModel, bool>(this, AppConstants.SyncStatusArgs, (service, isSynced) =>
             {
                 IsSynced = isSynced;
             });
@@ -400,7 +401,7 @@ namespace LMS.ViewModels.MenuViewModels
 
         private void SubscribeToNotificationsEvent()
         {
-            MessagingCenter.Subscribe<App, Guid>(this, "CourseOpenEventMessage", async (app, courseId) =>
+            MessagingCenter.Subscribe<App, Guid>(this, AppConstants.CourseOpenEventMessage, async (app, courseId) =>
             {
                 var course = IsOnline ? await _courseService.GetCourse(courseId) : null;
                 if (course == null || course.IsDeleted || course.IsEnded || !course.IsPublished || course.IsPending || 
@@ -425,9 +426,9 @@ namespace LMS.ViewModels.MenuViewModels
         public void UnSubscribeAllEvents()
         {
             _network.ReachabilityChanged -= ReachabilityChanged;
-            MessagingCenter.Unsubscribe<App, Guid>(this, "CourseOpenEventMessage");
-            MessagingCenter.Unsubscribe<SynchronizationService, bool>(this, "SyncStatusArgs");
-            MessagingCenter.Unsubscribe<PlayScormViewModel, bool>(this, "SyncStatusArgs");
+            MessagingCenter.Unsubscribe<App, Guid>(this, AppConstants.CourseOpenEventMessage);
+            MessagingCenter.Unsubscribe<SynchronizationService, bool>(this, AppConstants.SyncStatusArgs);
+            MessagingCenter.Unsubscribe<PlayScormViewModel, bool>(this, AppConstants.SyncStatusArgs);
         } 
     }
 }
