@@ -60,8 +60,8 @@ namespace LMS.Views
 
 			foreach (var item in Items)
 			{
-				var input = new CustomViews.LearningModuleView {BindingContext = item};
-				ScormsLayout.Children.Add(input);
+				var moduleView = new CustomViews.LearningModuleView {BindingContext = item};
+				ScormsLayout.Children.Add(moduleView);
 			}
 		}
 
@@ -76,8 +76,8 @@ namespace LMS.Views
 
 	        if (IsLoading)
 	        {
-	            var loader = (ControlTemplate)Resources["LoaderTemplate"];
-	            MainLayout.Children.Add((View)loader.CreateContent());
+	            var loaderTemplate = (ControlTemplate)Resources["LoaderTemplate"];
+	            MainLayout.Children.Add((View)loaderTemplate.CreateContent());
 	        }
 	    }
 

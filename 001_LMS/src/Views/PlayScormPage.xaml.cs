@@ -36,7 +36,7 @@ namespace LMS.Views
             {
                 var fullScreen = new ToolbarItem
                 {
-                    Icon = (FileImageSource)"fullscreen.png",
+                    Icon = "fullscreen.png",
                     Order = ToolbarItemOrder.Primary,
                     Text = AppResources.FullScreenButton
                 };
@@ -271,7 +271,7 @@ namespace LMS.Views
             NavigationButtonClicked(NavigationRequestEnum.Continue);
         }
 
-        private void PauseButtonClicked(object sender, EventArgs ags)
+        private void PauseButtonClicked(object sender, EventArgs args)
         {
             NavigationButtonClicked(NavigationRequestEnum.SuspendAll);
         }

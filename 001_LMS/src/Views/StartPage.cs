@@ -12,7 +12,7 @@ namespace LMS.Views
         /// </summary>
         private const int LargeFontSize = 18;
 
-        private CachedImage CachedImage;
+        private CachedImage LoginBackgroundImage;
         private ExtendedEntry LoginEntry;
         private ExtendedPicker UrlPicker;
         private ExtendedEntry UrlEntry;

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace LMS.Views.Behaviors {
 	class LoginValidatorBehavior : BindableBehavior<ExtendedEntry>
 	{
-		private const string PartsMatch = @"^\w+(\\|/)\w+";
+		private const string LoginPattern = @"^\w+(\\|/)\w+";
 		private const string EmailPattern = @"^\S+@\S+$";
 
 		public bool IsValid
@@ -35,11 +35,11 @@ namespace LMS.Views.Behaviors {
 				return;
 			}
 
-			bool isMatch = Regex.IsMatch (e.NewTextValue, PartsMatch, RegexOptions.IgnoreCase,
+			bool isLoginMatch = Regex.IsMatch (e.NewTextValue, LoginPattern, RegexOptions.IgnoreCase,
 				new TimeSpan (0, 0, 0, 0, 250));
 			bool isEmailMatch = Regex.IsMatch (e.NewTextValue, EmailPattern, RegexOptions.IgnoreCase,
 				new TimeSpan (0, 0, 0, 0, 250));
-			IsValid = isMatch || isEmailMatch;
+			IsValid = isLoginMatch || isEmailMatch;
 		}
 
 		protected override void OnDetachingFrom (ExtendedEntry bindable)

@@ -11,13 +11,13 @@ namespace LMS.Views.CustomViews
 
         private void StartAnimation()
         {
-            var num = 0;
+            var dotCount = 0;
             var dots = "...";
-            LoadingLabel.Animate("changeTextAnimation", v => { LoadingLabel.Text = dots.Substring(0, num); }, 0, 1, 16, 300, null,
+            LoadingLabel.Animate("changeTextAnimation", v => { LoadingLabel.Text = dots.Substring(0, dotCount); }, 0, 1, 16, 300, null,
                 (f, b) => {
-                    num++;
-                    if (num == 4) {
-                        num = 0;
+                    dotCount++;
+                    if (dotCount == 4) {
+                        dotCount = 0;
                     }
                 }, () => IsLoading);
         }

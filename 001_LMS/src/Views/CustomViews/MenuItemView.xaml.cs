@@ -54,19 +54,19 @@ namespace LMS.Views.CustomViews
                 ? OneLabelHeight * ChildLayout.Children.Count
                 : 0;
 
-            var length = ((uint)16);
-            var animLenControl = ((uint)200);
+            var rate = (uint)16;
+            var length = (uint)200;
             var easing = Easing.Linear;
 
             ChildLayout.Animate("ChangeExpanded",
                 updateLayoutHeight,
                 start,
                 end,
+                rate,
                 length,
-                animLenControl,
                 easing);
 
-            ExpandImage.RotateTo(IsExpanded ? -180 : 0, animLenControl, Easing.Linear);
+            ExpandImage.RotateTo(IsExpanded ? -180 : 0, length, Easing.Linear);
         }
 
         private void DrawChilds(List<ChildMenuItemViewModel> childItems)

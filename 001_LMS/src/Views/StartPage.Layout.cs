@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using LMS.Helpers;
 using LMS.Views.Behaviors;
@@ -25,7 +24,7 @@ namespace LMS.Views
             var logoImage = new Image();
             var formStack = new StackLayout();
 
-            CachedImage = new FFImageLoading.Forms.CachedImage();
+            LoginBackgroundImage = new FFImageLoading.Forms.CachedImage();
             LoginEntry = new ExtendedEntry();
             UrlPicker = new ExtendedPicker();
             UrlEntry = new ExtendedEntry();
@@ -52,12 +51,12 @@ namespace LMS.Views
             entryStyle.Setters.Add(new Setter { Property = ExtendedEntry.PlaceholderTextColorProperty, Value = Color.FromHex("#A9A9A9") });
             resources.Add("EntryStyle", entryStyle);
 
-            CachedImage.Source = ImageSource.FromFile("LoginBackground.jpg");
-            CachedImage.DownsampleToViewSize = true;
-            CachedImage.Aspect = Aspect.AspectFill;
-            CachedImage.SetValue(RelativeLayout.WidthConstraintProperty, Constraint.RelativeToParent(parent => parent.Width));
-            CachedImage.SetValue(RelativeLayout.HeightConstraintProperty, Constraint.RelativeToParent(parent => parent.Height));
-            ((System.Collections.Generic.ICollection<View>)relativeLayout.Children).Add(CachedImage);
+            LoginBackgroundImage.Source = ImageSource.FromFile("LoginBackground.jpg");
+            LoginBackgroundImage.DownsampleToViewSize = true;
+            LoginBackgroundImage.Aspect = Aspect.AspectFill;
+            LoginBackgroundImage.SetValue(RelativeLayout.WidthConstraintProperty, Constraint.RelativeToParent(parent => parent.Width));
+            LoginBackgroundImage.SetValue(RelativeLayout.HeightConstraintProperty, Constraint.RelativeToParent(parent => parent.Height));
+            ((System.Collections.Generic.ICollection<View>)relativeLayout.Children).Add(LoginBackgroundImage);
 
             outerStack.SetValue(RelativeLayout.YConstraintProperty, Constraint.RelativeToParent(parent => parent.Height * 0.08));
             outerStack.SetValue(RelativeLayout.XConstraintProperty, Constraint.RelativeToParent(parent => parent.Width * 0.25));
@@ -73,17 +72,17 @@ namespace LMS.Views
 
             var loginStack = new StackLayout { Orientation = StackOrientation.Horizontal };
             LoginEntry.SetBinding(Entry.TextProperty, new Binding("Name"));
-            LoginEntry.Placeholder = (string)((IMarkupExtension)new TranslateExtension { Text = "LoginPlaceholder" }).ProvideValue(null);
+            LoginEntry.Placeholder = new TranslateExtension { Text = "LoginPlaceholder" }.ProvideValue(null);
             LoginEntry.Style = entryStyle;
             var loginValidator = new LoginValidatorBehavior();
             loginValidator.SetBinding(LoginValidatorBehavior.IsValidProperty, new Binding("IsLoginValid", BindingMode.TwoWay));
             LoginEntry.Behaviors.Add(loginValidator);
             loginStack.Children.Add(LoginEntry);
-            var errorImage = new Image();
-            errorImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("Name", converter: stringConverter));
-            errorImage.SetBinding(VisualElement.StyleProperty, new Binding("IsLoginValid", converter: boolToStyleImage));
-            errorImage.VerticalOptions = LayoutOptions.Center;
-            loginStack.Children.Add(errorImage);
+            var loginValidityImage = new Image();
+            loginValidityImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("Name", converter: stringConverter));
+            loginValidityImage.SetBinding(VisualElement.StyleProperty, new Binding("IsLoginValid", converter: boolToStyleImage));
+            loginValidityImage.VerticalOptions = LayoutOptions.Center;
+            loginStack.Children.Add(loginValidityImage);
             formStack.Children.Add(loginStack);
 
             var loginLine = new ContentView { HorizontalOptions = LayoutOptions.Fill };
@@ -96,7 +95,7 @@ namespace LMS.Views
             pickerStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsNeedSelectUrl"));
             UrlPicker.SetValue(ExtendedPicker.FontSizeProperty, LargeFontSize);
             UrlPicker.SetBinding(ExtendedPicker.ItemsSourceProperty, new Binding("UrlList", BindingMode.TwoWay));
-            UrlPicker.Title = (string)((IMarkupExtension)new TranslateExtension { Text = "SelectUrlPlaceholder" }).ProvideValue(null);
+            UrlPicker.Title = new TranslateExtension { Text = "SelectUrlPlaceholder" }.ProvideValue(null);
             UrlPicker.SetBinding(Picker.SelectedIndexProperty, new Binding("SelectedIndex", BindingMode.TwoWay));
             UrlPicker.BackgroundColor = Color.Transparent;
             UrlPicker.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -113,17 +112,17 @@ namespace LMS.Views
             var urlStack = new StackLayout { Orientation = StackOrientation.Horizontal };
             urlStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsNeedUrl"));
             UrlEntry.SetBinding(Entry.TextProperty, new Binding("BaseUrl"));
-            UrlEntry.Placeholder = (string)((IMarkupExtension)new TranslateExtension { Text = "BaseUrlPlaceholder" }).ProvideValue(null);
+            UrlEntry.Placeholder = new TranslateExtension { Text = "BaseUrlPlaceholder" }.ProvideValue(null);
             UrlEntry.Style = entryStyle;
             var urlValidator = new UrlValidatorBehavior();
             urlValidator.SetBinding(UrlValidatorBehavior.IsValidProperty, new Binding("IsUrlValid", BindingMode.TwoWay));
             UrlEntry.Behaviors.Add(urlValidator);
             urlStack.Children.Add(UrlEntry);
-            var urlErrorImage = new Image();
-            urlErrorImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("BaseUrl", converter: stringConverter));
-            urlErrorImage.SetBinding(VisualElement.StyleProperty, new Binding("IsUrlValid", converter: boolToStyleImage));
-            urlErrorImage.VerticalOptions = LayoutOptions.Center;
-            urlStack.Children.Add(urlErrorImage);
+            var urlValidityImage = new Image();
+            urlValidityImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("BaseUrl", converter: stringConverter));
+            urlValidityImage.SetBinding(VisualElement.StyleProperty, new Binding("IsUrlValid", converter: boolToStyleImage));
+            urlValidityImage.VerticalOptions = LayoutOptions.Center;
+            urlStack.Children.Add(urlValidityImage);
             formStack.Children.Add(urlStack);
 
             var urlLine = new ContentView { HorizontalOptions = LayoutOptions.Fill };
@@ -134,7 +133,7 @@ namespace LMS.Views
             formStack.Children.Add(urlLine);
 
             PasswordEntry.SetBinding(Entry.TextProperty, new Binding("Password"));
-            PasswordEntry.Placeholder = (string)((IMarkupExtension)new TranslateExtension { Text = "PasswordPlaceholder" }).ProvideValue(null);
+            PasswordEntry.Placeholder = new TranslateExtension { Text = "PasswordPlaceholder" }.ProvideValue(null);
             PasswordEntry.IsPassword = true;
             PasswordEntry.Style = entryStyle;
             PasswordEntry.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPasswordVisible"));
@@ -163,7 +162,7 @@ namespace LMS.Views
             var buttonLogin = new Button();
             buttonLogin.SetBinding(Button.CommandProperty, new Binding("LoginCommand"));
             buttonLogin.HorizontalOptions = LayoutOptions.Fill;
-            buttonLogin.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "LoginButton" }).ProvideValue(null);
+            buttonLogin.Text = new TranslateExtension { Text = "LoginButton" }.ProvideValue(null);
             buttonLogin.BackgroundColor = new Color(0.188235297799110413, 0.556862771511077881, 0.796078443527221679, 1d);
             buttonLogin.TextColor = Color.White;
             buttonStack.Children.Add(buttonLogin);
