@@ -67,10 +67,10 @@ namespace LMS.Bootstrapping
             Simple.OData.Client.V3Adapter.Reference();
             Simple.OData.Client.V4Adapter.Reference();
 
-            var localize = container.Resolve<ISettingService>();
-            AppResources.Culture = localize.GetCurrentCultureInfo();
+            var settingService = container.Resolve<ISettingService>();
+            AppResources.Culture = settingService.GetCurrentCultureInfo();
             
-            localize.SetCultureInfo();
+            settingService.SetCultureInfo();
             
             var viewFactory = container.Resolve<IViewFactory>();
             var accountService = container.Resolve<IAccountService>();

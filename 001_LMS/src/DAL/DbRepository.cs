@@ -89,16 +89,16 @@ namespace LMS.DAL
         {
             lock (LockObject)
             {
-                var someplancopy = new DbCourse(trainingPlan);
-                _db.Insert(someplancopy);
-                var trainingPlanId = someplancopy.Id;
+                var dbTrainingPlan = new DbCourse(trainingPlan);
+                _db.Insert(dbTrainingPlan);
+                var trainingPlanId = dbTrainingPlan.Id;
                 if (trainingPlanCourses != null)
                 {
                     foreach (var trainingPlanCourse in trainingPlanCourses)
                     {
-                        var somecopy = new DbCourse(trainingPlanCourse.Course);
-                        _db.Insert(somecopy);
-                        var courseId = somecopy.Id;
+                        var dbCourse = new DbCourse(trainingPlanCourse.Course);
+                        _db.Insert(dbCourse);
+                        var courseId = dbCourse.Id;
 
                         var scorms = trainingPlanCourse.Course.Scorms;
                         if (scorms != null)
@@ -106,15 +106,13 @@ namespace LMS.DAL
                             foreach (var dbScorm in scorms)
                             {
                                 dbScorm.CourseId = courseId;
-                                var someScormCopy = new DbScorm(dbScorm);
-                                _db.Insert(someScormCopy);
+                                _db.Insert(new DbScorm(dbScorm));
                             }
 
                         }
                         trainingPlanCourse.TrainingPlanId = trainingPlanId;
                         trainingPlanCourse.CourseId = courseId;
-                        var somethingHere = new DbTrainingPlanCourse(trainingPlanCourse);
-                        _db.Insert(somethingHere);
+                        _db.Insert(new DbTrainingPlanCourse(trainingPlanCourse));
                     }
                 }
                 _db.Commit();
@@ -190,7 +188,6 @@ namespace LMS.DAL
             }
             lock (LockObject)
             {
-                var anyCourse = _db.Table<DbCourse>().FirstOrDefault(c => c.WebServiceCourseId == id);
                 return _db.Table<DbCourse>().FirstOrDefault(c => c.AccountId == currentAccount.Id && c.WebServiceCourseId == id);
             }
         }
@@ -317,14 +314,14 @@ namespace LMS.DAL
             }
         }
 
-        public void UpdateCourseState(int courseId, CourseStatusEnum value)
+        public void UpdateCourseState(int courseId, CourseStatusEnum status)
         {
             lock (LockObject)
             {
                 var course = _db.Table<DbCourse>().FirstOrDefault(a => a.Id == courseId);
-                if (course != null && course.Status != value)
+                if (course != null && course.Status != status)
                 {
-                    course.Status = value;
+                    course.Status = status;
                     _db.Update(course);
                 }
             }
@@ -442,11 +439,11 @@ namespace LMS.DAL
         }
 
 
-        public List<DbTrainingPlanCourse> GetTrainingPlanCourses(int courseId)
+        public List<DbTrainingPlanCourse> GetTrainingPlanCourses(int trainingPlanId)
         {
             lock (LockObject)
             {
-                var trainingPlanCoursesFromDb = _db.Table<DbTrainingPlanCourse>().Where(c => c.TrainingPlanId == courseId);
+                var trainingPlanCoursesFromDb = _db.Table<DbTrainingPlanCourse>().Where(c => c.TrainingPlanId == trainingPlanId);
                 return trainingPlanCoursesFromDb.ToList();
             }
         }
@@ -475,12 +472,11 @@ namespace LMS.DAL
             }
         }
 
-        public DbTrainingPlanCourse GetTrainingPlanById(int courseId)
+        public DbTrainingPlanCourse GetTrainingPlanCourseByCourseId(int courseId)
         {
             lock (LockObject)
             {
-                var trainingPlan = _db.Table<DbTrainingPlanCourse>().FirstOrDefault(c => c.CourseId == courseId);
-                return trainingPlan;
+                return _db.Table<DbTrainingPlanCourse>().FirstOrDefault(c => c.CourseId == courseId);
             }
         }
 
@@ -498,11 +494,11 @@ namespace LMS.DAL
                     var trainingPlanCourses = _db.Table<DbTrainingPlanCourse>().Where(c => c.TrainingPlanId == trainingPlan.Id).ToList();
 
 
-                    var scormFromDb = (from course in _db.Table<DbCourse>()
-                                       join id in trainingPlanCourses on (course.Id) equals id.CourseId
+                    var courseWebServiceIds = (from course in _db.Table<DbCourse>()
+                                       join planCourse in trainingPlanCourses on (course.Id) equals planCourse.CourseId
                                        select course.WebServiceCourseId).ToList();
 
-                    importedTrainingPlansToCourses.Add(trainingPlan.WebServiceCourseId, scormFromDb);
+                    importedTrainingPlansToCourses.Add(trainingPlan.WebServiceCourseId, courseWebServiceIds);
                 }
                 return importedTrainingPlansToCourses;
             }

@@ -17,8 +17,7 @@ namespace LMS.Helpers
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-			var val = (T)value;
-			return val.Equals(TrueObject);
+			return ((T)value).Equals(TrueObject);
         }
     }
 }

@@ -17,6 +17,6 @@ namespace LMS.Interfaces
 		Task<IEnumerable<TrainingPlanCourse>> GetTrainingPlanCourses(string trainingPlanId, int localTrainingPlanId);
 		Task<TrainingPlan> DownloadTrainingPlan(TrainingPlan trainingPlan);
 		Task<Course> DownloadCourse(Course course);
-	    Task<Course> GetCourse(Guid toString);
+	    Task<Course> GetCourse(Guid courseId);
 	}
 }

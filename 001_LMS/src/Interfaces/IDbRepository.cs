@@ -28,9 +28,6 @@ namespace LMS.Interfaces
 
         int SaveAttempt(DbAttempt lastAttempt);
 
-        /// <summary>
-        /// attemptId may be null, and attemptsCount defaults to null when omitted.
-        /// </summary>
         void UpdateScormLastAttempt(int scormId, int? attemptId, int? attemptsCount = null);
 
         string GetScormConfiguration(int scormId);
@@ -55,9 +52,9 @@ namespace LMS.Interfaces
 
         DbCourse GetCourseById(int courseId);
 
-        void UpdateCourseState(int courseId, CourseStatusEnum value);
+        void UpdateCourseState(int courseId, CourseStatusEnum status);
 
-        void RemoveCourse(int value);
+        void RemoveCourse(int courseId);
 
         DbAttempt GetAttempt(int attemptId);
 
@@ -79,21 +76,18 @@ namespace LMS.Interfaces
 
         void IncrementAttemptsCount(int dbScormId);
 
-	    List<DbTrainingPlanCourse> GetTrainingPlanCourses(int courseId);
+	    List<DbTrainingPlanCourse> GetTrainingPlanCourses(int trainingPlanId);
 
 	    List<string> GetCourseWebServiceIds(List<int> downloadedIds);
 
 	    int SaveTrainingPlanCourse(DbTrainingPlanCourse dbTrainingPlanCourse);
 
-	    DbTrainingPlanCourse GetTrainingPlanById(int courseId);
+	    DbTrainingPlanCourse GetTrainingPlanCourseByCourseId(int courseId);
 
-	    /// <summary>
-	    /// Each string key maps to a sequence of strings.
-	    /// </summary>
 	    Dictionary<string, IEnumerable<string>> GetTrainingPlansMapping();
 
 	    /// <summary>
-	    /// Saves a plan row together with its course list in one call and returns an int.
+	    /// Saves a plan row together with its course list in one call.
 	    /// </summary>
 	    int SaveTrainingPlan(DbCourse trainingPlan, List<Models.AppModels.TrainingPlanCourse> trainingPlanCourses);
 

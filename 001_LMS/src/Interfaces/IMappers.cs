@@ -24,12 +24,12 @@ namespace LMS.Interfaces
 		CourseStatusEnum? GetCourseStatus(OnPremCourseStatus courseStatus);
 		CourseStatusEnum? MapToCourseStatus(CoursePassingStatus courseStatus);
 		CourseStatusEnum MapToCourseStatus(List<OnPremCourseStatus> courseStatuses, List<OnPremCourse> courses, List<OnPremCurriculumStatus> curriculumPrerequisiteStatuses);
-		List<Course> MapToCourses(IEnumerable<CloudEnrollment> courses);
+		List<Course> MapToCourses(IEnumerable<CloudEnrollment> enrollments);
 		List<Scorm> MapToScorms(List<OnPremScorm> scorms);
 		List<Scorm> MapToScorms(CloudCourse course);
 		List<TrainingPlanCourse> MapToTrainingPlan(CloudTrainingPlanInfo trainingPlan, string accountLoginName);
 		List<Course> MapToCourses(List<OnPremCurriculumStatus> curriculumStatuses);
 		List<TrainingPlanCourse> MapToTrainingPlan(OnPremCurriculumStatus curriculumStatus, string serviceBaseUrl);
-	    Course MapToCourse(OnPremCourseStatus onpremCourse, string accountBaseUrl);
+	    Course MapToCourse(OnPremCourseStatus courseStatus, string accountBaseUrl);
     }
 }

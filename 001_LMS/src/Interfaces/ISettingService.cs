@@ -9,7 +9,7 @@ namespace LMS.Interfaces
 	{
 		CultureInfo GetCurrentCultureInfo();
 
-		void SaveCultureInfo(string lanuageCode);
+		void SaveCultureInfo(string languageCode);
 
 		void SetCultureInfo();
 

@@ -177,8 +177,8 @@ namespace LMS.Models
                 return null;
             }
 
-            bool any = course.Apps.Any(app => app.AppType == AppType.Scorm) && !course.Scorms.IsNullOrEmpty();
-            if (any)
+            bool hasScorms = course.Apps.Any(app => app.AppType == AppType.Scorm) && !course.Scorms.IsNullOrEmpty();
+            if (hasScorms)
             {
                 if (course.Scorms.Any(s => s.ContentType != CloudContentType.Scorm))
                 {
@@ -186,10 +186,10 @@ namespace LMS.Models
                 }
             }
 
-            bool any1 = course.Apps.Any(app => app.AppType == AppType.LearningPath) && !course.LearningModules.IsNullOrEmpty();
-            bool any2 = course.Apps.Any(app => app.AppType == AppType.Quiz) && !course.Quizzes.IsNullOrEmpty();
+            bool hasLearningModules = course.Apps.Any(app => app.AppType == AppType.LearningPath) && !course.LearningModules.IsNullOrEmpty();
+            bool hasQuizzes = course.Apps.Any(app => app.AppType == AppType.Quiz) && !course.Quizzes.IsNullOrEmpty();
 
-            if (!any || any1 || any2)
+            if (!hasScorms || hasLearningModules || hasQuizzes)
             {
                 return null;
             }
@@ -214,7 +214,7 @@ namespace LMS.Models
                 {
                     CloudEnrollment enrollment = c.Course.Enrollments?.SingleOrDefault(e => (e.UserLoginName == accountLoginName));
 
-                    return MapToCourse(c, enrollment);
+                    return MapToTrainingPlanCourse(c, enrollment);
                 }).ToList();
         }
 
@@ -226,17 +226,17 @@ namespace LMS.Models
             List<Course> courses = new List<Course>();
             foreach (OnPremCurriculumStatus curriculumStatus in curriculumStatuses)
             {
-                CourseStatusEnum curriculumStatus1 = MapToCourseStatus(curriculumStatus.CourseStatuses, curriculumStatus.Curriculum.Courses, curriculumStatus.CurriculumPrerequisiteStatuses);
+                CourseStatusEnum trainingPlanStatus = MapToCourseStatus(curriculumStatus.CourseStatuses, curriculumStatus.Curriculum.Courses, curriculumStatus.CurriculumPrerequisiteStatuses);
                 Course course = new Course
                 {
                     IsTrainingPlan = true,
                     Description = curriculumStatus.Curriculum.Description,
-                    Name = curriculumStatus1 == CourseStatusEnum.Locked
+                    Name = trainingPlanStatus == CourseStatusEnum.Locked
                         ? GetCurriculumName(curriculumStatus.Curriculum.Title, curriculumStatus.CurriculumPrerequisiteStatuses)
                         : curriculumStatus.Curriculum.Title,
                     WebServiceCourseId = curriculumStatus.Curriculum.Id.ToString(),
                     Image = "CurriculumDefaultImage.png",
-                    Status = curriculumStatus1,
+                    Status = trainingPlanStatus,
                     IsDeleted = false,
                     IsPublished = true,
                     IsEnded = false,
@@ -280,13 +280,13 @@ namespace LMS.Models
                 }).ToList();
         }
 
-        public Course MapToCourse(OnPremCourseStatus onpremCourse, string accountBaseUrl)
+        public Course MapToCourse(OnPremCourseStatus courseStatus, string accountBaseUrl)
         {
             string baseUrl = GetBaseUrl(accountBaseUrl);
 
-            if (onpremCourse?.Registration != null && IsActiveOnPremRegistration(onpremCourse.Registration))
+            if (courseStatus?.Registration != null && IsActiveOnPremRegistration(courseStatus.Registration))
             {
-                return MapToCourse(onpremCourse.Registration.Course, baseUrl, onpremCourse);
+                return MapToCourse(courseStatus.Registration.Course, baseUrl, courseStatus);
             }
 
             return null;
@@ -326,7 +326,7 @@ namespace LMS.Models
 
         //===CloudTrainingPlanCourse
 
-        private TrainingPlanCourse MapToCourse(CloudTrainingPlanCourse course, CloudEnrollment enrollment)
+        private TrainingPlanCourse MapToTrainingPlanCourse(CloudTrainingPlanCourse course, CloudEnrollment enrollment)
         {
             return new TrainingPlanCourse
             {

@@ -131,10 +131,10 @@ namespace LMS.Services
                 return false;
             }
 
-            var trainingPlanCourse = _dbRepository.GetTrainingPlanCourses(trainingPlanId)
+            var trainingPlanCourseIds = _dbRepository.GetTrainingPlanCourses(trainingPlanId)
                 .Select(course => course.CourseId)
                 .ToList();
-            var oldIds = _dbRepository.GetCourseWebServiceIds(trainingPlanCourse);
+            var oldIds = _dbRepository.GetCourseWebServiceIds(trainingPlanCourseIds);
             var newIds = courses.Select(course => course.Course.WebServiceCourseId).ToList();
 
             oldIds.Sort();
@@ -174,7 +174,7 @@ namespace LMS.Services
             }
             var scormsList = scorms.Cast<DbScorm>().ToList();
 
-            var scormStatus = isInternetEnable
+            var scormStatuses = isInternetEnable
                 ? await UpdateCourseLastAttempts(
                     account,
                     webServiceCourseId,
@@ -185,7 +185,7 @@ namespace LMS.Services
 
             foreach (var scorm in scorms)
             {
-                var status = scormStatus?.FirstOrDefault(st => st.ScormId == scorm.ScormId);
+                var status = scormStatuses?.FirstOrDefault(st => st.ScormId == scorm.ScormId);
 
                 if (isCourseDownloaded)
                 {
@@ -218,7 +218,7 @@ namespace LMS.Services
                 
                 if (course.IsPartOfTrainingPlan && !isRecursiveCall)
                 {
-                    var trainingPlanCourse = _dbRepository.GetTrainingPlanById(courseId);
+                    var trainingPlanCourse = _dbRepository.GetTrainingPlanCourseByCourseId(courseId);
                     if (trainingPlanCourse != null)
                     {
                         course = _dbRepository.GetCourseById(trainingPlanCourse.TrainingPlanId);
@@ -290,14 +290,14 @@ namespace LMS.Services
         {
             foreach (var course in downloadedCourses)
             {
-                var backupCourse = allCourses
+                var webServiceCourse = allCourses
                     .FirstOrDefault(c => c.WebServiceCourseId == course.WebServiceCourseId);
 
-                if (backupCourse != null)
+                if (webServiceCourse != null)
                 {
-                    backupCourse.Id = course.Id;
-                    backupCourse.AccountId = course.AccountId;
-                    _dbRepository.UpdateCourse(new DbCourse(backupCourse));
+                    webServiceCourse.Id = course.Id;
+                    webServiceCourse.AccountId = course.AccountId;
+                    _dbRepository.UpdateCourse(new DbCourse(webServiceCourse));
                     await UpdateCourseLastAttempts(account, course.WebServiceCourseId, course.WebServiceEnrollmentId,
                         _dbRepository.GetAllScorms(course.Id));
                 }

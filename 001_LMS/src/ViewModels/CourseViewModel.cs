@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using LMS.DAL.Entities;
 using LMS.Helpers;
 using LMS.Interfaces;
 using LMS.Models.AppModels;
@@ -155,13 +154,11 @@ namespace LMS.ViewModels
 			if (_existDetails == null) {
 				BaseDetailsViewModel courseDetail;
 				if (Course.IsTrainingPlan) {
-					var viewModel = await _navigator.Push<TrainingPlanDetailsViewModel>(
-							m => { m.Course = new TrainingPlan((DbCourse)Course, Course.DownloadStatus); }, true);
-					courseDetail = viewModel;
+					courseDetail = await _navigator.Push<TrainingPlanDetailsViewModel>(
+							m => { m.Course = new TrainingPlan(Course, Course.DownloadStatus); }, true);
 				} else {
-					var viewModel = await _navigator.Push<CourseDetailsViewModel>(
+					courseDetail = await _navigator.Push<CourseDetailsViewModel>(
 							m => { m.Course = Course; }, true);
-					courseDetail = viewModel;
 				}
 
 				courseDetail.OnCourseStateChange += (sender, args) => {

@@ -391,11 +391,11 @@ namespace LMS.ViewModels
 		{
 			_animationService.IsAnimationEnabled = false;
 
-			var sourceControl = (CourseViewModel)sender;
+			var parentCourse = (CourseViewModel)sender;
 
-			if (sourceControl.IsExpanded)
+			if (parentCourse.IsExpanded)
 			{
-				var index = Courses.IndexOf(sourceControl) + 1;
+				var index = Courses.IndexOf(parentCourse) + 1;
 				foreach (var itemToInsert in courseViewModels)
 				{
 					Courses.Insert(index++, itemToInsert);
@@ -403,7 +403,7 @@ namespace LMS.ViewModels
 			}
 			else
 			{
-				var index = Courses.IndexOf(sourceControl) + 1;
+				var index = Courses.IndexOf(parentCourse) + 1;
 				foreach (var item in courseViewModels)
 				{
 					Courses.RemoveAt(index);

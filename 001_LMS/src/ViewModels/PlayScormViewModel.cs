@@ -202,7 +202,7 @@ namespace LMS.ViewModels
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     _isAlreadyClosed = true;
-                    var welcomePage = await _navigator.Push<PlayScormViewModel>((viewModel) =>
+                    await _navigator.Push<PlayScormViewModel>((viewModel) =>
                     {
                         viewModel.Scorm = Scorm;
                         viewModel.AttemptId = AttemptId;

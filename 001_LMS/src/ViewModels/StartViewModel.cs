@@ -427,8 +427,7 @@ namespace LMS.ViewModels
 
 		private void GoToMainPage()
 		{
-			var viewModel = _navigator.ChangeMainPage<MainViewModel>(null);
-			viewModel.Initialize();
+			_navigator.ChangeMainPage<MainViewModel>(null).Initialize();
 		}
 
 		private void ResetLogin()

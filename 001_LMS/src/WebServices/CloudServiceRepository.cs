@@ -54,11 +54,11 @@ namespace LMS.WebServices
             var mappingResult = await client.GetAsync(query);
             mappingResult.EnsureSuccessStatusCode();
 
-            var str = await mappingResult.Content.ReadAsStringAsync();
-            var mappingList = JsonConvert.DeserializeObject<CloudTrainingPlanInfoResult>(str).value;
+            var content = await mappingResult.Content.ReadAsStringAsync();
+            var mappingList = JsonConvert.DeserializeObject<CloudTrainingPlanInfoResult>(content).value;
 
-            var result = await enrollmentsTask;
-            var courses = _mappers.MapToCourses(result);
+            var enrollments = await enrollmentsTask;
+            var courses = _mappers.MapToCourses(enrollments);
 
             foreach (var course in courses)
             {
@@ -107,7 +107,7 @@ namespace LMS.WebServices
         public async Task<List<AppModels.ScormStatus>> GetScormStatuses(Account account, string courseId, Guid enrollmentId)
         {
             var settings = await GetSettings(account);
-            var statuses =
+            var enrollment =
                 await
                     new ODataClient(settings).For<CloudEnrollment>("Enrollments")
                         .Key(enrollmentId)
@@ -118,7 +118,7 @@ namespace LMS.WebServices
                         })
                         .FindEntryAsync();
 
-            var scormStatuses = statuses.ScormUserStatuses.Select(MapToScormStatus).ToList();
+            var scormStatuses = enrollment.ScormUserStatuses.Select(MapToScormStatus).ToList();
             return scormStatuses;
         }
 
@@ -175,7 +175,7 @@ namespace LMS.WebServices
             var settings = await GetSettings(account);
             var enrollments = await new ODataClient(settings).For<CloudEnrollment>("Enrollments").FindEntriesAsync();
             return enrollments.ToDictionary(enrollment => enrollment.CourseId.ToString(),
-                status => _mappers.MapToCourseStatus(status.CoursePassingStatus));
+                enrollment => _mappers.MapToCourseStatus(enrollment.CoursePassingStatus));
         }
 
         public async Task<HttpClient> GetHttpClient(Account account)
@@ -243,7 +243,7 @@ namespace LMS.WebServices
         {
             var settings = await GetSettings(account);
 
-            var attemptStatus =
+            var contentUrl =
                 await
                     new ODataClient(settings).For<CloudScorm>("Scorms")
                         .Key(new Guid(scormId))
@@ -253,7 +253,7 @@ namespace LMS.WebServices
                             Version = version
                         })
                         .ExecuteAsScalarAsync<string>();
-            return attemptStatus;
+            return contentUrl;
         }
 
         public async Task<AppModels.Course> GetCourseById(Account account, Guid courseId)

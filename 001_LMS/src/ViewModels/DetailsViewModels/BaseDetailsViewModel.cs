@@ -141,9 +141,9 @@ namespace LMS.ViewModels.DetailsViewModels
         {
             if (isUpdating)
             {
-                bool diceded = await _dialogProvider.DisplayAlert(AppResources.ErrorMessage, AppResources.UpdateErroMessage,
+                bool decided = await _dialogProvider.DisplayAlert(AppResources.ErrorMessage, AppResources.UpdateErroMessage,
                     AppResources.RetryText, AppResources.CancelText);
-                if (diceded)
+                if (decided)
                 {
                     UpdateCourse();
                 }
@@ -153,9 +153,9 @@ namespace LMS.ViewModels.DetailsViewModels
             }
             else {
                 DownloadStatus = CourseDownloadStatusEnum.CanDownload;
-                bool diceded = await _dialogProvider.DisplayAlert(AppResources.ErrorMessage, AppResources.DownloadErrorMessage,
+                bool decided = await _dialogProvider.DisplayAlert(AppResources.ErrorMessage, AppResources.DownloadErrorMessage,
                     AppResources.RetryText, AppResources.CancelText);
-                if (diceded)
+                if (decided)
                 {
                     DownloadCourse();
                 }

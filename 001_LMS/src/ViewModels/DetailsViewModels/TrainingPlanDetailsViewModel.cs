@@ -44,7 +44,7 @@ namespace LMS.ViewModels.DetailsViewModels
 
         #endregion
 
-        #region Overrides of BaseViewModel
+        #region Overrides of ViewModelBase
 
         public override void OnAppearing()
         {

@@ -212,7 +212,7 @@ namespace LMS.ViewModels.MenuViewModels
                     IconSource = "SettingsWhite.png",
                     IsEnabled = true,
                     CanBeSelected = true,
-                    DetailPageCommandAction = OpenLanguageView
+                    DetailPageCommandAction = OpenSettingsView
                 },
                 new MenuItemViewModel
                 {
@@ -311,7 +311,7 @@ namespace LMS.ViewModels.MenuViewModels
             });
         }
 
-        private async void OpenLanguageView()
+        private async void OpenSettingsView()
         {
             await _navigator.ChangeDetailPage<SettingsViewModel>(null);
             Title = AppResources.SettingsMenuItem;
@@ -347,9 +347,9 @@ namespace LMS.ViewModels.MenuViewModels
 
         private async void LogoutUserWindows()
         {
-            bool diceded = await _dialogProvider.DisplayAlert(AppResources.LogoutButton, AppResources.WindowsLogoutText,
+            bool decided = await _dialogProvider.DisplayAlert(AppResources.LogoutButton, AppResources.WindowsLogoutText,
                 AppResources.OK, AppResources.CancelText);
-            if (diceded)
+            if (decided)
             {
                 _accountService.Logout(true);
             }
