@@ -39,9 +39,7 @@ namespace LMS.Services
 
         public bool CheckIsUserLogin()
         {
-            var isUserLogin = _dbRepository.GetActiveAccount() != null;
-
-            return isUserLogin;
+            return _dbRepository.GetActiveAccount() != null;
         }
 
         public async Task<LoginResult> LoginUser(string login)
@@ -80,8 +78,7 @@ namespace LMS.Services
                 WebServiceType = WebServiceTypeEnum.OnPremService
             };
 
-            var value = await Login(account, login.Replace("/", "\\"));
-            return value;
+            return await Login(account, login.Replace("/", "\\"));
         }
 
         public async Task<LoginResult> LoginCloudUser(string login, string domain)
@@ -92,8 +89,7 @@ namespace LMS.Services
                 Domain = domain
             };
 
-            var value = await Login(account, login);
-            return value;
+            return await Login(account, login);
         }
 
         public string GetLastUserLogin()
@@ -165,8 +161,7 @@ namespace LMS.Services
 
         public Account GetCurrentUser()
         {
-            var account = _dbRepository.GetActiveAccount();
-            return account;
+            return _dbRepository.GetActiveAccount();
         }
 
         public async void Logout(bool needCloseApp = false)
@@ -195,22 +190,19 @@ namespace LMS.Services
             }
 
             var startIndex = GetStartIndex(login);
-            var result = startIndex < 0 ? string.Empty : login.Substring(0, startIndex);
-            return result;
+            return startIndex < 0 ? string.Empty : login.Substring(0, startIndex);
         }
 
         int GetStartIndex(string login)
         {
             var chars = new[] { '\\', '/' };
 
-            var result = login.IndexOfAny(chars);
-            return result;
+            return login.IndexOfAny(chars);
         }
 
         bool IsEmailLogin(string login)
         {
-            var result = Regex.IsMatch(login, AppConstants.EmailRegex, RegexOptions.IgnoreCase);
-            return result;
+            return Regex.IsMatch(login, AppConstants.EmailRegex, RegexOptions.IgnoreCase);
         }
     }
 }

@@ -366,11 +366,9 @@ namespace LMS.Services
 
         private async Task<List<Scorm>> GetScorms(Course course, bool isInternetEnable, Account account)
         {
-            var scorms = isInternetEnable
+            return isInternetEnable
                 ? await _webServiceRepository[account.WebServiceType].GetScorms(account, course.WebServiceCourseId)
                 : _dbRepository.GetAllScorms(course.Id).Select(scorm => new Scorm(scorm)).ToList();
-
-            return scorms;
         }
 
         private async Task<string> DownloadScorm(string scormId, Account account)

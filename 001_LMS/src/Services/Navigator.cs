@@ -130,9 +130,7 @@ namespace LMS.Services
         NavigationPage GetNavigationPage()
         {
             var masterPage = Application.Current.MainPage as MasterDetailPage;
-            var navigationPage = masterPage?.Detail as NavigationPage;
-
-            return navigationPage;
+            return masterPage?.Detail as NavigationPage;
         }
 
         void CheckInternetConnection()

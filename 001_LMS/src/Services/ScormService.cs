@@ -110,19 +110,17 @@ namespace LMS.Services
             var allowContinue = configuration.AllowContinueIfCompletionStatusEqualsNo ?
                 !attemptResult.CompletionStatus.HasValue || !attemptResult.CompletionStatus.Value : !attemptResult.CompletionStatus.HasValue;
 
-            var context = new Context(manifest, configuration, $"{account.Id}", account.Login, lastAttempt?.State, Mode.Normal, allowContinue)
+            return new Context(manifest, configuration, $"{account.Id}", account.Login, lastAttempt?.State, Mode.Normal, allowContinue)
             {
                 AttemptResult = attemptResult
             };
-            return context;
         }
 
         public IContext ReCreateContext(IContext oldContext, InitResult initResult)
         {
             if (initResult != null)
             {
-                var result = new Context(oldContext, initResult.NewState);
-                return result;
+                return new Context(oldContext, initResult.NewState);
             }
             return oldContext;
         }
@@ -145,8 +143,7 @@ namespace LMS.Services
                         !processResult.AttemptResult.CompletionStatus.HasValue || !processResult.AttemptResult.CompletionStatus.Value : !processResult.AttemptResult.CompletionStatus.HasValue;
                 }
 
-                var result = new Context(oldContext, newState, attemptResult, allowContinue);
-                return result;
+                return new Context(oldContext, newState, attemptResult, allowContinue);
             }
             return oldContext;
         }
@@ -193,7 +190,7 @@ namespace LMS.Services
         {
             try
             {
-                var result = await Task.Run(() =>
+                return await Task.Run(() =>
                 {
                     var account = _dbRepository.GetActiveAccount();
 
@@ -216,7 +213,6 @@ namespace LMS.Services
 
                     return attempt;
                 });
-                return result;
             }
             catch (Exception e)
             {
@@ -291,8 +287,7 @@ namespace LMS.Services
             try
             {
                 var account = _dbRepository.GetActiveAccount();
-                var url = await _webServiceRepository[account.WebServiceType].GetScormContentUrl(account, webServiceCourseId, scormId, version);
-                return url;
+                return await _webServiceRepository[account.WebServiceType].GetScormContentUrl(account, webServiceCourseId, scormId, version);
             }
             catch (Exception e)
             {

@@ -40,8 +40,7 @@ namespace LMS.WebServices
             result.EnsureSuccessStatusCode();
 
             var cloudTenant = JsonConvert.DeserializeObject<List<CloudServiceUrl>>(await result.Content.ReadAsStringAsync());
-            var urls = cloudTenant?.Select(url => new Tuple<WebServiceTypeEnum, string>(WebServiceTypeEnum.CloudService, url.Domain)).ToList();
-            return urls;
+            return cloudTenant?.Select(url => new Tuple<WebServiceTypeEnum, string>(WebServiceTypeEnum.CloudService, url.Domain)).ToList();
         }
 
         public async Task<AppModels.AllTrainingsResult> GetAllCourses(Account account)
@@ -118,8 +117,7 @@ namespace LMS.WebServices
                         })
                         .FindEntryAsync();
 
-            var scormStatuses = enrollment.ScormUserStatuses.Select(MapToScormStatus).ToList();
-            return scormStatuses;
+            return enrollment.ScormUserStatuses.Select(MapToScormStatus).ToList();
         }
 
 
@@ -181,12 +179,10 @@ namespace LMS.WebServices
         public async Task<HttpClient> GetHttpClient(Account account)
         {
             var token = await GetToken(account);
-            var client = new HttpClient
+            return new HttpClient
             {
                 DefaultRequestHeaders = { Authorization = new AuthenticationHeaderValue("Bearer", token) }
             };
-
-            return client;
         }
 
         public async Task<List<AppModels.Scorm>> GetScorms(Account account, string webServiceCourseId)
@@ -318,13 +314,12 @@ namespace LMS.WebServices
 
         private AppModels.ScormStatus MapToScormStatus(CloudScormUserStatus status)
         {
-            var scormStatus = new AppModels.ScormStatus
+            return new AppModels.ScormStatus
             {
                 AttemptCount = status.AttemptsCount,
                 LastAttempt = status.Attempt != null ? _mappers.MapToDbAttempt(status.Attempt) : null,
                 ScormId = status.ScormId.ToString()
             };
-            return scormStatus;
         }
     }
 }
