@@ -91,7 +91,7 @@ namespace LMS.Tests
             Assert.Equal(zip.ToArray(), File.ReadAllBytes(Path.Combine(_home.Path, "Documents", "course.zip")));
 
             Assert.True(service.ExtractArchiveToTempFolder("course.zip", 7));
-            Assert.Equal("<manifest/>", service.GetMainfest(7));
+            Assert.Equal("<manifest/>", service.GetManifest(7));
             Assert.Equal(big, File.ReadAllText(service.GetFullTempPath(7) + "res/img/big.txt"));
             Assert.False(File.Exists(Path.Combine(_home.Path, "Documents", "Temp", "outside.txt")));
             Assert.False(Directory.Exists(Path.Combine(_home.Path, "Documents", "Temp", "70")));
@@ -99,7 +99,7 @@ namespace LMS.Tests
             // Extracting another course removes the previous one's files.
             service.ExtractArchiveToTempFolder("course.zip", 8);
             Assert.False(Directory.Exists(service.GetFullTempPath(7)));
-            Assert.Equal("<manifest/>", service.GetMainfest(8));
+            Assert.Equal("<manifest/>", service.GetManifest(8));
         }
 
         [Fact]

@@ -61,7 +61,7 @@ namespace LMS.Tests
                 ("GetScormConfiguration", a => "{\"AllowContinueIfCompletionStatusEqualsNo\":false}"),
                 ("GetLastAttempt", a => attempt),
                 ("GetActiveAccount", a => new Account { Id = 4, Login = "DOMAIN\\user" }));
-            var files = Fake<IFileService>.Of(("GetMainfest", a => "<manifest/>"));
+            var files = Fake<IFileService>.Of(("GetManifest", a => "<manifest/>"));
 
             var context = await Service(db, files).CreateContext("course.zip", 9, false);
 

@@ -12,7 +12,7 @@ namespace LMS.Interfaces
 		string SaveInTempDirectory(string content, int scormId);
 		bool SaveScormPackage(Stream packageStream, string archiveName);
 		bool CreateDirectory(string path);
-		string GetMainfest(int scormId);
+		string GetManifest(int scormId);
 		bool ExtractArchiveToTempFolder(string archivePath, int scormId);
 		void RemoveScormPackage(string path);
 	}

@@ -43,7 +43,7 @@ namespace LMS.Services
                     if (isNeedExtract)
                         _fileService.ExtractArchiveToTempFolder(archivePath, scormId);
 
-                    var manifest = _fileService.GetMainfest(scormId);
+                    var manifest = _fileService.GetManifest(scormId);
                     var configuration = _dbRepository.GetScormConfiguration(scormId);
                     var lastAttempt = _dbRepository.GetLastAttempt(scormId);
 

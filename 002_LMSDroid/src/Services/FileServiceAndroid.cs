@@ -2,7 +2,7 @@
  * Stores downloaded course zip archives in the app's documents folder and unpacks one of them at a
  * time into a Temp subfolder keyed by course id. Archive names passed in are relative to the
  * documents folder. SaveScormPackage writes the archive, and ExtractArchiveToTempFolder wipes Temp
- * and unpacks into Temp/<id>/. GetMainfest and SaveInTempDirectory then read and write in that
+ * and unpacks into Temp/<id>/. GetManifest and SaveInTempDirectory then read and write in that
  * same folder, so extraction must come first, and extracting another course removes the previous
  * course's files.
  */
@@ -45,7 +45,7 @@ namespace LMS.Droid.Services
         /// </summary>
         /// <param name="scormId">Id темы.</param>
         /// <returns>Файл manifest.</returns>
-        public string GetMainfest(int scormId)
+        public string GetManifest(int scormId)
         {
             // Reads from the folder that ExtractArchiveToTempFolder filled for this id, and throws
             // if that course is not the one currently extracted.
