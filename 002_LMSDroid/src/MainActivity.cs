@@ -16,6 +16,7 @@ using Android.Net;
 using Android.Graphics;
 using Android.Media;
 using System.Web;
+using LMS.Constants;
 using Application = Xamarin.Forms.Application;
 
 namespace LMS.Droid
@@ -43,7 +44,7 @@ namespace LMS.Droid
 
             base.OnCreate(bundle);
 
-            Xamarin.Insights.Initialize("YOUR_INSIGHTS_API_KEY", ApplicationContext, false);
+            Xamarin.Insights.Initialize(AppConstants.InsightsApiKey, ApplicationContext, false);
             FFImageLoading.Forms.Droid.CachedImageRenderer.Init();
             System.Net.ServicePointManager.DnsRefreshTimeout = 0;
             global::Xamarin.Forms.Forms.Init(this, bundle);
@@ -87,7 +88,7 @@ namespace LMS.Droid
         {
             if (intent != null && intent.Data?.Query != null)
             {
-                var courseId = HttpUtility.ParseQueryString(intent.Data.Query).Get("courseId");
+                var courseId = HttpUtility.ParseQueryString(intent.Data.Query).Get(AppConstants.CourseIdKey);
                 if (courseId != null && Guid.TryParse(courseId, out var parsedCourseId))
                 {
                     return parsedCourseId;

@@ -32,9 +32,7 @@ namespace LMS.Droid.Services
             // for the user without prompting.
             var authenticationResult = await Authenticate(login, domain);
 
-            var token = authenticationResult.AccessToken;
-
-            return token;
+            return authenticationResult.AccessToken;
         }
 
         public void ClearCache(string domain)
@@ -86,7 +84,7 @@ namespace LMS.Droid.Services
 
         private string GetAuthServiceUrl(string domain)
         {
-            return $"https://login.windows.net/{domain}/oath2/common";
+            return $"{AppConstants.AuthServiceBaseUrl}{domain}{AppConstants.AuthServiceUrlEnd}";
         }
     }
 }
