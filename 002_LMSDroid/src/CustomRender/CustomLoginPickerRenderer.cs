@@ -34,9 +34,9 @@ namespace LMS.Droid.CustomRender
                 if (Element == null)
                     return;
 
-                // Forms FontSize is a double, and the native TextSize takes a float in scaled
-                // pixels, so 14.0 becomes 14 sp.
-                Control.TextSize = Convert.ToSingle(Element.FontSize);
+                // The picker's FontSize is a whole number, and the native TextSize takes it in scaled
+                // pixels, so 14 becomes 14 sp.
+                Control.TextSize = Element.FontSize;
                 RedrawPicker();
             }
         }
@@ -51,7 +51,7 @@ namespace LMS.Droid.CustomRender
                 if (Element == null)
                     return;
 
-                Control.TextSize = Convert.ToSingle(Element.FontSize);
+                Control.TextSize = Element.FontSize;
                 RedrawPicker();
             }
         }

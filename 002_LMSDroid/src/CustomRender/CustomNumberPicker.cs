@@ -83,9 +83,9 @@ namespace LMS.Droid.CustomRender
         {
             // Only EditText children are resized, in scaled pixels; other children are left as
             // they are.
-            if (view is EditText picker)
+            if (view is EditText textField)
             {
-                picker.TextSize = _textSize;
+                textField.TextSize = _textSize;
             }
         }
     }

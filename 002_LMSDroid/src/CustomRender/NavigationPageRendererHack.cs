@@ -53,12 +53,12 @@ namespace LMS.Droid.CustomRender
             // modals toggles the menu, and a stack of 2 goes back.
             if (Element.Navigation.NavigationStack != null && Element.Navigation.NavigationStack.Count <= 1 && Element.Navigation.ModalStack.IsNullOrEmpty())
             {
-                var master = Xamarin.Forms.Application.Current.MainPage as MasterDetailPage;
-                if (master != null)
+                var masterDetail = Xamarin.Forms.Application.Current.MainPage as MasterDetailPage;
+                if (masterDetail != null)
                 {
                     // Flips the menu open or closed, and does nothing when the main page is not a
                     // MasterDetailPage.
-                    master.IsPresented = !master.IsPresented;
+                    masterDetail.IsPresented = !masterDetail.IsPresented;
                 }
             }
             else

@@ -12,8 +12,7 @@ namespace LMS.Droid.Services
     {
         public void CloseApp()
         {
-            var context = Forms.Context as Activity;
-            context?.Finish();
+            (Forms.Context as Activity)?.Finish();
         }
     }
 }

@@ -9,6 +9,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using LMS.Constants;
 using LMS.Interfaces;
 using Stream = System.IO.Stream;
 using File = System.IO.File;
@@ -49,7 +50,7 @@ namespace LMS.Droid.Services
         {
             // Reads from the folder that ExtractArchiveToTempFolder filled for this id, and throws
             // if that course is not the one currently extracted.
-            return File.ReadAllText($"{_tempFolderPath}/{scormId}/imsmanifest.xml");
+            return File.ReadAllText($"{_tempFolderPath}/{scormId}/{AppConstants.ManifestFileName}");
         }
 
 
@@ -172,11 +173,11 @@ namespace LMS.Droid.Services
                             {
                                 // At the end of the current entry Read returns -1, not 0, and the
                                 // loop ends because only positive counts are written.
-                                bufferSize = zipStream.Read(buffer, 0, buffer.Length);
+                                var bytesRead = zipStream.Read(buffer, 0, buffer.Length);
 
-                                if (bufferSize > 0)
+                                if (bytesRead > 0)
                                 {
-                                    fileStream.Write(buffer, 0, bufferSize);
+                                    fileStream.Write(buffer, 0, bytesRead);
                                 }
                                 else
                                 {
