@@ -220,14 +220,14 @@ namespace LMS.ViewModels
 			IsLoading = false;
 		}
 
-		private async void RefreshCourses(object sortAfrerRefresh)
+		private async void RefreshCourses(object sortAfterRefresh)
 		{
 			if (IsRefreshing || IsLoading)
 			{
 				return;
 			}
 
-			if (sortAfrerRefresh != null && (bool)sortAfrerRefresh)
+			if (sortAfterRefresh != null && (bool)sortAfterRefresh)
 			{
 				Title = _titleDictionary[VisibleCourseType.CurrentTraining];
 				_visibleCoursesType = VisibleCourseType.CurrentTraining;

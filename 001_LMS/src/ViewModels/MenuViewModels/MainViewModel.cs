@@ -241,17 +241,17 @@ namespace LMS.ViewModels.MenuViewModels
             await SetAllCoursesWithSync(false);
         }
 
-        private async Task SetAllCoursesWithSync(bool sortAfrerRefresh)
+        private async Task SetAllCoursesWithSync(bool sortAfterRefresh)
         {
             try
             {
                 await _navigator.ChangeDetailPage<CoursesViewModel>(vm =>
                 {
-                    if (!sortAfrerRefresh)
+                    if (!sortAfterRefresh)
                     {
                         vm.SortCoursesByStatus(VisibleCourseType.CurrentTraining);
                     }
-                    vm.RefreshCoursesCommand.Execute(sortAfrerRefresh);
+                    vm.RefreshCoursesCommand.Execute(sortAfterRefresh);
                 });
                 Title = AppResources.CurrentTrainingMenuItem;
             }

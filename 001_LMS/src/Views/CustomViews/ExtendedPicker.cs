@@ -169,7 +169,7 @@ namespace LMS.Views.CustomViews
             if (picker.ItemsSource == null) return;
 
             PropertyInfo displayProperty = null;
-            int selectedItemIndex = 0;
+            int itemIndex = 0;
             // Clearing the items sets the index to -1 and so SelectedItem to null: the object to reselect is kept first.
             var selectedItem = picker.SelectedItem;
 
@@ -177,7 +177,7 @@ namespace LMS.Views.CustomViews
 
             foreach (var item in picker.ItemsSource)
             {
-                string stringVal = string.Empty;
+                string itemText = string.Empty;
                 if (picker.DisplayProperty != null)
                 {
                     // The property is looked up once, from the first item's runtime type, and
@@ -192,18 +192,18 @@ namespace LMS.Views.CustomViews
                     }
 
                     // The property value's own ToString supplies the text; a null value shows as empty.
-                    stringVal = displayProperty.GetValue(item)?.ToString() ?? string.Empty;
+                    itemText = displayProperty.GetValue(item)?.ToString() ?? string.Empty;
                 }
                 else
                 {
-                    stringVal = item.ToString();
+                    itemText = item.ToString();
                 }
 
-                picker.Items.Add(stringVal);
+                picker.Items.Add(itemText);
                 // Same reference check as in OnSelectedItemChanged; for a selected object at
                 // position 2 the index is set when the counter reaches 2.
-                if (selectedItem != null && selectedItem == item) picker.SelectedIndex = selectedItemIndex;
-                selectedItemIndex++;
+                if (selectedItem != null && selectedItem == item) picker.SelectedIndex = itemIndex;
+                itemIndex++;
             }
         }
         #endregion
