@@ -1,3 +1,4 @@
+using LMS.Constants;
 using LMS.Views.CustomViews;
 using System;
 using System.Text.RegularExpressions;
@@ -6,9 +7,6 @@ using Xamarin.Forms;
 namespace LMS.Views.Behaviors {
 	class LoginValidatorBehavior : BindableBehavior<ExtendedEntry>
 	{
-		private const string LoginPattern = @"^\w+(\\|/)\w+";
-		private const string EmailPattern = @"^\S+@\S+$";
-
 		public bool IsValid
 		{
 			get { return (bool)GetValue (IsValidProperty); }
@@ -35,9 +33,9 @@ namespace LMS.Views.Behaviors {
 				return;
 			}
 
-			bool isLoginMatch = Regex.IsMatch (e.NewTextValue, LoginPattern, RegexOptions.IgnoreCase,
+			bool isLoginMatch = Regex.IsMatch (e.NewTextValue, AppConstants.LoginRegex, RegexOptions.IgnoreCase,
 				new TimeSpan (0, 0, 0, 0, 250));
-			bool isEmailMatch = Regex.IsMatch (e.NewTextValue, EmailPattern, RegexOptions.IgnoreCase,
+			bool isEmailMatch = Regex.IsMatch (e.NewTextValue, AppConstants.EmailRegex, RegexOptions.IgnoreCase,
 				new TimeSpan (0, 0, 0, 0, 250));
 			IsValid = isLoginMatch || isEmailMatch;
 		}
